@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// Sets the loading screen texture on the first Scene Manager found in the scene, once at Start.
+/// </summary>
+[AddComponentMenu("Adventure Toolkit/Scene/Loading Screen Switch")]
+public class at_LoadingScreenSwitch : MonoBehaviour
+{
+    [Tooltip("The texture to set as the Scene Manager's loading screen.")]
+    public Texture loadingScreenTexture;
+
+    private bool logging;
+    private at_SceneManager sm;
+
+    void Awake()
+    {
+        logging = Debug.isDebugBuild;
+    }
+
+
+    // Use this for initialization
+    void Start()
+    {
+        // Only one Scene Manager is used. If there are several, which one is found is not
+        // specified.
+        sm = FindObjectOfType<at_SceneManager>();
+        if (sm == null)
+        {
+            if (logging)
+                Debug.LogError("--- LoadingScreenSwitch [Start] : " +
+                               gameObject.name + " cannot find a Scene Manager. Aborting.");
+            enabled = false;
+        }
+        else
+            sm.loadingScreen = loadingScreenTexture;
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Runs in edit mode too, so the object is held in place in the editor as well as in play.
+/// </summary>
+[ExecuteInEditMode]
+[AddComponentMenu("Adventure Toolkit/Scene/Lock Game Object")]
+public class at_LockGameObject : MonoBehaviour
+{
+    /// <summary>
+    /// The saved values are never captured from the object, so it is pinned to the origin with no
+    /// rotation and unit scale. Despite the names, position and rotation are set in world space.
+    /// </summary>
+    Vector3 savedLocalPostion = Vector3.zero;
+    Quaternion savedLocalRotation = Quaternion.identity;
+    Vector3 savedLocalScale = Vector3.one;
+
+    // Update is called once per frame
+    void Update()
+    {
+        // The values are reapplied in Update, FixedUpdate and LateUpdate so that changes made by
+        // other scripts or physics in any of these phases are overwritten.
+        gameObject.transform.position = savedLocalPostion;
+        gameObject.transform.rotation = savedLocalRotation;
+        gameObject.transform.localScale = savedLocalScale;
+    }
+
+    // FixedUpdate is called once per physics frame
+    void FixedUpdate()
+    {
+        gameObject.transform.position = savedLocalPostion;
+        gameObject.transform.rotation = savedLocalRotation;
+        gameObject.transform.localScale = savedLocalScale;
+    }
+
+    // LateUpdate is called once per frame after and after objects in the scene have had all other update calls
+    void LateUpdate()
+    {
+        gameObject.transform.position = savedLocalPostion;
+        gameObject.transform.rotation = savedLocalRotation;
+        gameObject.transform.localScale = savedLocalScale;
+    }
+}
