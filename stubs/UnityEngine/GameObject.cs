@@ -1,0 +1,130 @@
+// Stand-in for the engine: GameObject, the holder of components, with activation through the
+// hierarchy, component queries and messages.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> components = new List<Component>();
+		internal bool activeSelfValue = true;
+		internal bool keptOnLoad;
+		internal bool isAsset;
+		string tagValue = "Untagged";
+
+		public GameObject() : this("New Game Object") { }
+
+		public GameObject(string name)
+		{
+			this.name = name;
+			isAsset = World.buildingAsset;
+			World.Add(this);
+			components.Add(new Transform { gameObject = this });
+		}
+
+		public Transform transform { get { return (Transform)components[0]; } }
+		public GameObject gameObject { get { return this; } }
+		public bool activeSelf { get { return activeSelfValue; } }
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (isAsset || destroyed) return false;
+				for (Transform t = transform; t != null; t = t.parent)
+					if (!t.gameObject.activeSelfValue) return false;
+				return true;
+			}
+		}
+
+		public string tag
+		{
+			get { return tagValue; }
+			set { tagValue = value; }
+		}
+
+		public bool CompareTag(string tag) { return tagValue == tag; }
+
+		public void SetActive(bool value) { World.SetActive(this, value); }
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+		public Component AddComponent(Type componentType) { return World.AddComponent(this, componentType); }
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in components)
+				if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+			return null;
+		}
+
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+
+		public T[] GetComponents<T>()
+		{
+			var found = new List<T>();
+			foreach (Component c in components)
+				if (c is T t && !c.destroyed) found.Add(t);
+			return found.ToArray();
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			T[] found = GetComponentsInChildren<T>();
+			return found.Length > 0 ? found[0] : default(T);
+		}
+
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+		/// <summary>Components of the object and its descendants, depth first; inactive ones only when asked.</summary>
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			var found = new List<T>();
+			Collect(transform, includeInactive, found);
+			return found.ToArray();
+		}
+
+		static void Collect<T>(Transform t, bool includeInactive, List<T> found)
+		{
+			if (!includeInactive && !t.gameObject.activeInHierarchy) return;
+			found.AddRange(t.gameObject.GetComponents<T>());
+			foreach (Transform child in t.children) Collect(child, includeInactive, found);
+		}
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+		/// <summary>Calls the method on every MonoBehaviour of an active object, disabled ones included.</summary>
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			if (!activeInHierarchy) return;
+			bool received = false;
+			foreach (Component c in components.ToArray())
+				if (c is MonoBehaviour mb && !mb.destroyed)
+					received |= World.Call(mb, methodName, value, true);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		/// <summary>The first active object of the name.</summary>
+		public static GameObject Find(string name)
+		{
+			foreach (GameObject go in World.SceneObjects())
+				if (go.activeInHierarchy && go.name == name) return go;
+			return null;
+		}
+
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in World.SceneObjects())
+				if (go.activeInHierarchy && go.tagValue == tag) return go;
+			return null;
+		}
+	}
+
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+}
