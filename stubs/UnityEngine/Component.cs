@@ -6,38 +6,20 @@ namespace UnityEngine
 {
 	public class Component : Object
 	{
-		internal GameObject owner;
+		public GameObject gameObject { get; internal set; }
 
-		public GameObject gameObject
-		{
-			get { return owner; }
-			internal set { owner = value; }
-		}
-
-		public Transform transform { get { return owner.transform; } }
+		public Transform transform { get { return gameObject.transform; } }
 
 		public override string name
 		{
-			get { return owner.name; }
-			set { owner.name = value; }
+			get { return gameObject.name; }
+			set { gameObject.name = value; }
 		}
 
-		public string tag
-		{
-			get { return owner.tag; }
-			set { owner.tag = value; }
-		}
-
-		public bool CompareTag(string tag) { return owner.CompareTag(tag); }
-
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
-		public T GetComponent<T>() { return owner.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
+		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
+		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
+		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
+		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 
 		/// <summary>The engine's own work when the object enters the active hierarchy.</summary>
 		internal virtual void OnEngineEnable() { }
@@ -55,7 +37,7 @@ namespace UnityEngine
 			set { World.SetEnabled(this, value); }
 		}
 
-		public bool isActiveAndEnabled { get { return enabledValue && owner != null && owner.activeInHierarchy; } }
+		public bool isActiveAndEnabled { get { return enabledValue && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour

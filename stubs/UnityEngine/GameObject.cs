@@ -44,8 +44,6 @@ namespace UnityEngine
 			set { tagValue = value; }
 		}
 
-		public bool CompareTag(string tag) { return tagValue == tag; }
-
 		public void SetActive(bool value) { World.SetActive(this, value); }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -69,32 +67,20 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			T[] found = GetComponentsInChildren<T>();
-			return found.Length > 0 ? found[0] : default(T);
-		}
-
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-
-		/// <summary>Components of the object and its descendants, depth first; inactive ones only when asked.</summary>
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		/// <summary>Components of the active object and its active descendants, depth first.</summary>
+		public T[] GetComponentsInChildren<T>()
 		{
 			var found = new List<T>();
-			Collect(transform, includeInactive, found);
+			Collect(transform, found);
 			return found.ToArray();
 		}
 
-		static void Collect<T>(Transform t, bool includeInactive, List<T> found)
+		static void Collect<T>(Transform t, List<T> found)
 		{
-			if (!includeInactive && !t.gameObject.activeInHierarchy) return;
+			if (!t.gameObject.activeInHierarchy) return;
 			found.AddRange(t.gameObject.GetComponents<T>());
-			foreach (Transform child in t.children) Collect(child, includeInactive, found);
+			foreach (Transform child in t.children) Collect(child, found);
 		}
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 

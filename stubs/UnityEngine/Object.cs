@@ -54,8 +54,7 @@ namespace UnityEngine
 		public static Object Instantiate(Object original)
 		{
 			if (original is GameObject go) return World.Clone(go);
-			if (original is Component c) return World.Clone(c.gameObject).GetComponent(c.GetType());
-			throw new ArgumentException("The Object you want to instantiate is null or not a GameObject or Component.");
+			throw new ArgumentException("The Object you want to instantiate is null or not a GameObject.");
 		}
 
 		public static Object FindObjectOfType(Type type)

@@ -139,7 +139,7 @@ namespace UnityEngine
 			get
 			{
 				foreach (Camera c in (Camera[])FindObjectsOfType(typeof(Camera)))
-					if (c.enabled && c.CompareTag("MainCamera")) return c;
+					if (c.enabled && c.gameObject.tag == "MainCamera") return c;
 				return null;
 			}
 		}

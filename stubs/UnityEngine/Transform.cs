@@ -22,7 +22,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Reparents the transform, keeping its world pose.</summary>
-		public void SetParent(Transform newParent)
+		internal void SetParent(Transform newParent)
 		{
 			bool wasActive = gameObject.activeInHierarchy;
 			Vector3 worldPosition = position;
@@ -41,7 +41,7 @@ namespace UnityEngine
 
 		static float Divide(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		public Vector3 lossyScale
+		internal Vector3 lossyScale
 		{
 			get { return parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale); }
 		}
@@ -76,9 +76,9 @@ namespace UnityEngine
 
 		public int childCount { get { return children.Count; } }
 
-		public Vector3 TransformPoint(Vector3 point) { return position + rotation * Vector3.Scale(lossyScale, point); }
+		internal Vector3 TransformPoint(Vector3 point) { return position + rotation * Vector3.Scale(lossyScale, point); }
 
-		public Vector3 InverseTransformPoint(Vector3 point)
+		internal Vector3 InverseTransformPoint(Vector3 point)
 		{
 			Vector3 local = Quaternion.Inverse(rotation) * (point - position);
 			Vector3 scale = lossyScale;
