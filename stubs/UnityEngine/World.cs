@@ -106,11 +106,17 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb)
 			{
 				StopCoroutines(mb);
-				if (!mb.enableDelivered) return;
-				mb.enableDelivered = false;
-				Call(mb, "OnDisable", null, false);
+				DeliverDisable(mb);
 			}
 			else if (!(c is Behaviour b) || b.enabledValue) c.OnEngineDisable();
+		}
+
+		/// <summary>OnDisable, only after an OnEnable, so the two stay paired.</summary>
+		static void DeliverDisable(MonoBehaviour mb)
+		{
+			if (!mb.enableDelivered) return;
+			mb.enableDelivered = false;
+			Call(mb, "OnDisable", null, false);
 		}
 
 		internal static void SetEnabled(Behaviour b, bool value)
@@ -121,11 +127,7 @@ namespace UnityEngine
 			if (b is MonoBehaviour mb)
 			{
 				if (value) Enable(mb);
-				else if (mb.enableDelivered)
-				{
-					mb.enableDelivered = false;
-					Call(mb, "OnDisable", null, false);
-				}
+				else DeliverDisable(mb);
 			}
 			else if (value) b.OnEngineEnable();
 			else b.OnEngineDisable();
@@ -484,14 +486,6 @@ namespace UnityEngine
 			if (operation != null) operation.isDone = true;
 			SceneManager.RaiseSceneLoaded(name);
 			ProcessDestroys();
-		}
-
-		/// <summary>Sends a trigger message as the engine does: to every script on the object, disabled ones too.</summary>
-		internal static void SendTrigger(GameObject receiver, string message, Object other)
-		{
-			if (!receiver.activeInHierarchy) return;
-			foreach (Component c in receiver.components.ToArray())
-				if (c is MonoBehaviour mb && !mb.destroyed) Call(mb, message, other, true);
 		}
 	}
 }
