@@ -82,16 +82,18 @@ namespace UnityEngine
 			foreach (Transform child in t.children) Collect(child, found);
 		}
 
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, SendMessageOptions options) { Send(methodName, null, false, options); }
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { Send(methodName, value, true, options); }
 
 		/// <summary>Calls the method on every MonoBehaviour of an active object, disabled ones included.</summary>
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		void Send(string methodName, object value, bool hasValue, SendMessageOptions options)
 		{
 			if (!activeInHierarchy) return;
 			bool received = false;
 			foreach (Component c in components.ToArray())
 				if (c is MonoBehaviour mb && !mb.destroyed)
-					received |= World.Call(mb, methodName, value, true);
+					received |= World.Call(mb, methodName, value, hasValue);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
