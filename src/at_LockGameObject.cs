@@ -9,12 +9,20 @@ using UnityEngine;
 public class at_LockGameObject : MonoBehaviour
 {
     /// <summary>
-    /// The saved values are never captured from the object, so it is pinned to the origin with no
-    /// rotation and unit scale. Despite the names, position and rotation are set in world space.
+    /// The values are captured from the object when the lock starts. Despite the names, position and
+    /// rotation are set in world space.
     /// </summary>
     Vector3 savedLocalPostion = Vector3.zero;
     Quaternion savedLocalRotation = Quaternion.identity;
     Vector3 savedLocalScale = Vector3.one;
+
+    // The lock starts: save the pose to hold
+    void OnEnable()
+    {
+        savedLocalPostion = gameObject.transform.position;
+        savedLocalRotation = gameObject.transform.rotation;
+        savedLocalScale = gameObject.transform.localScale;
+    }
 
     // Update is called once per frame
     void Update()

@@ -163,8 +163,6 @@ public class at_SceneManager : MonoBehaviour {
 		if (captionsObject == null) {
 			captionsObject = new GameObject ();
 			captionsObject.AddComponent<at_CaptionsManager> ();
-			// Inactive on creation; only captionsMuted is written through it.
-			captionsObject.SetActive (false);
 			captionsObject.name = "Scene_captionsObject";
 			DontDestroyOnLoad (captionsObject);
 			captionsObject.AddComponent<at_SingletonByName>();
