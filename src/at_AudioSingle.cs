@@ -123,7 +123,7 @@ public class at_AudioSingle : MonoBehaviour
 	{
 		float now = Now();
 		// Operate on a non-looping sound the one time it has played and finished
-		if (hasPlayed && thisAudio != null && thisAudio.clip != null && now > (thisAudio.clip.length + startDelay) * (1/thisAudio.pitch)) 
+		if (hasPlayed && thisAudio != null && thisAudio.clip != null && now > startDelay + thisAudio.clip.length * (1/thisAudio.pitch)) 
 		{
 			if (resetOnTrigger) this.gameObject.SetActive(false);
 			else

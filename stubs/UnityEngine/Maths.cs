@@ -248,6 +248,8 @@ namespace UnityEngine
 	{
 		readonly List<Keyframe> keyList = new List<Keyframe>();
 
+		public AnimationCurve() { }
+
 		public AnimationCurve(params Keyframe[] keys)
 		{
 			foreach (Keyframe k in keys) AddKey(k.time, k.value);
