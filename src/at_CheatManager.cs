@@ -78,8 +78,8 @@ int validCodes = 0;
 		
 		bool validCode = false;
 		
-		// An empty code is skipped for counting, but it still takes part in the containment scan
-		// below, where any code contains the empty string.
+		// An empty code is skipped for counting, and in the containment scan below, where any code
+		// would contain the empty string.
 		if (thisCode.cheatCode == ""){
 			if (logging)
 				Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + i1 + " is an empty Cheat Code. Will ignore.");
@@ -89,7 +89,7 @@ int validCodes = 0;
 			// IndexOf also matches an identical code, so a duplicate pair is caught here and the
 			// equality branch below is never reached; each element of the pair marks itself
 			// invalid.
-			if (i1 != i2 && thisCode.cheatCode.IndexOf(codes[i2].cheatCode) > -1){
+			if (i1 != i2 && codes[i2].cheatCode != "" && thisCode.cheatCode.IndexOf(codes[i2].cheatCode) > -1){
 				if (logging){
 					// Only the log text depends on which index is larger; either way the
 					// containing code is counted as invalid.

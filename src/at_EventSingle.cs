@@ -131,10 +131,9 @@ public class at_EventSingle : MonoBehaviour
 			// Warn if we have a specified trigger collider lacking the collider component desired
 			if (relayOnActivate == false && validCollider != null && ((configureFor2D == false && c == null) || (configureFor2D == true && c2 == null)))
 			{
-				// Unlike the economy trigger, validCollider is kept, so a collider-less valid
-				// object blocks every contact trigger.
 				if (logging == true)
 					Debug.LogWarning("--- EventSingle [Start] : " + this.gameObject.name + " Valid Collider has no collider component. Will validate any capsule collider.");
+				validCollider = null;
 			}
 
 			// Prepare for first Update, if any
