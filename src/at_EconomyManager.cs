@@ -250,12 +250,12 @@ void EconomyCheck(){
 The EconomyCheck() function performs the actual work of checking the economyCount property against a variety of conditions and triggering specific actions when necessary.
 
 */
-	//First we have to round the economy count because we need clean numbers to calculate marks.
+	//First we have to round the economy count because we need clean numbers to calculate marks. A running timer is not rounded, or each frame's progress would be undone; its marks are caught as they are passed.
 	if (economyType == econType.IntegerNum)
 		economyCount = Mathf.RoundToInt (economyCount);
 	else {
 		// Rounding to N places: with N = 2, 3.14159 becomes 314 / 100 = 3.14.
-		if (economyRoundTo >= 0)
+		if (economyRoundTo >= 0 && !timeRunning)
 			economyCount = (Mathf.RoundToInt (economyCount * Mathf.Pow (10, economyRoundTo)) / Mathf.Pow (10, economyRoundTo));
 	}
 	//now cap it to max and min values
@@ -357,14 +357,11 @@ The OnGUI() function constructs the display value of the economy value audited h
 
 		//Don't do the minutes display if this isn't a minute type
 		if (economyType != econType.TimeSec)
-			theMin = Mathf.RoundToInt ((float) (economyCount / 60) - 0.5f);
+			theMin = Mathf.RoundToInt (economyCount * 100) / 6000;
 		
-		// Subtracting 0.5 before rounding floors a positive value: 75.7 gives minutes 1, seconds
-		// 15.
-		int theSec = Mathf.RoundToInt (economyCount - (theMin * 60) - 0.5f);
-		// For 75.7 the hundredths are (75.7 - 60 - 15) * 100 - 0.5 = 69.5, which rounds to 70;
-		// float error can shift this by one.
-		int theHun = Mathf.RoundToInt (((economyCount - (theMin * 60) - theSec) * 100) - 0.5f);
+		// Counted in whole hundredths, so 75.7 gives minutes 1, seconds 15 and hundredths 70.
+		int theSec = Mathf.RoundToInt (economyCount * 100) / 100 - (theMin * 60);
+		int theHun = Mathf.RoundToInt (economyCount * 100) % 100;
 
 		//Mins:Secs:Hundredths
 		if (economyType == econType.TimeMinSecHun) displayText.text = theMin.ToString().PadLeft(2, zero) + ":" + theSec.ToString().PadLeft(2, zero) + "." + theHun.ToString().PadLeft(2, zero);

@@ -171,6 +171,8 @@ public class at_HUDManager : MonoBehaviour
 	// Called after fully manupulating GUI to display
 	void OnGUI()
 	{
+		GUI.depth = hudDepth;
+
 		if (fading)
 		{
 			float time = Now();

@@ -153,7 +153,8 @@ public class at_OverlayFader : MonoBehaviour
 				if (now <= fadeUpStart + fadeUpDuration)
 				{
 					Color tempColor = Color.white;
-					tempColor.a = Mathf.Lerp (0f, 1f, (now - fadeUpStart) / fadeUpDuration);
+					float progress = (now - fadeUpStart) / fadeUpDuration;
+					tempColor.a = Mathf.Lerp (0f, 1f, fadeUpInterpolation != null && fadeUpInterpolation.keys.Length > 0 ? fadeUpInterpolation.Evaluate (progress) : progress);
 					GUI.color = tempColor;
 					GUI.DrawTexture (new Rect (0f, 0f, Screen.width, Screen.height), overlayImage);
 				}
@@ -173,7 +174,8 @@ public class at_OverlayFader : MonoBehaviour
 				{
 					Color tempColor = Color.white;
 					// Alpha goes from 1 to 0 over the time elapsed since the fade down began.
-					tempColor.a = Mathf.Lerp (1f, 0f, (now - (fadeDownStart + (fadeUpStart + fadeUpDuration))) / fadeDownDuration);
+					float progress = (now - (fadeDownStart + (fadeUpStart + fadeUpDuration))) / fadeDownDuration;
+					tempColor.a = Mathf.Lerp (1f, 0f, fadeDownInterpolation != null && fadeDownInterpolation.keys.Length > 0 ? fadeDownInterpolation.Evaluate (progress) : progress);
 					GUI.color = tempColor;
 					GUI.DrawTexture (new Rect (0f, 0f, Screen.width, Screen.height), overlayImage);
 				}

@@ -291,7 +291,7 @@ public class at_TypeBox : MonoBehaviour
                         if (htmls[i].code.Contains("="))
                             htmlCheck = htmls[i].code.Remove((htmls[i].code.IndexOf("=") + 1),
                                 (htmls[i].code.Length - htmls[i].code.IndexOf("=") - 1));
-                        string htmlTest = result.Substring(htmls[i].start + htmls[i].code.Length, htmls[i].length);
+                        string htmlTest = htmls[i].length < 0 ? "" : result.Substring(htmls[i].start + htmls[i].code.Length, htmls[i].length);
                         int e = 0;
                         int r = 0;
                         // When the same tag appears nested inside, this moves on to later end tags
