@@ -308,7 +308,7 @@ public class at_CameraManager : MonoBehaviour
 		// If cameras have changed, we need to reinitialize.
 		InitializeCineCams();
 		
-		if (cineCuts[currentCamIndex].activateOnCut != null)
+		if (CamIndex > -1 && cineCuts[currentCamIndex].activateOnCut != null)
 			cineCuts[currentCamIndex].activateOnCut.SetActive(true);
 
 		CutTo(CamIndex);
@@ -367,7 +367,7 @@ public class at_CameraManager : MonoBehaviour
 		if (CutCamIndex == -1)
 		{
 			// Old camera
-			if (cineCuts[currentCamIndex].cutToCam != null)
+			if (currentCamIndex > -1 && cineCuts[currentCamIndex].cutToCam != null)
 			{
 				cineCuts[currentCamIndex].cutToCam.gameObject.SetActive(false);
 				if (!useMicrophone)

@@ -160,7 +160,7 @@ public class at_LightFader : MonoBehaviour {
 			// Fraction of the fade done. For example, with delay 1, duration 2 and now = 2, norm
 			// is 0.5. A saved intensity of 1 and a target of 3 then give 2. A curve with keys
 			// remaps norm before use.
-			float norm = (now - fadeEvents[currentEvent].fadeDelay) / fadeEvents[currentEvent].fadeDuration;
+			float norm = Mathf.Min((now - fadeEvents[currentEvent].fadeDelay) / fadeEvents[currentEvent].fadeDuration, 1f);
 			if (fadeEvents[currentEvent].fadeInterpolation != null && fadeEvents[currentEvent].fadeInterpolation.keys.Length > 0) norm = fadeEvents[currentEvent].fadeInterpolation.Evaluate(norm);
 			
 			for (int j = 0; j < fadeEvents[currentEvent].lightObjects.Length; j ++){

@@ -79,6 +79,7 @@ namespace UnityEngine
 		public void SetColor(string name, Color value) { properties[name] = value; }
 		public Texture GetTexture(string name) { return properties.TryGetValue(name, out object v) ? (Texture)v : null; }
 		public void SetTexture(string name, Texture value) { properties[name] = value; }
+		public float GetFloat(string name) { return properties.TryGetValue(name, out object v) ? (float)v : 0f; }
 		public void SetFloat(string name, float value) { properties[name] = value; }
 	}
 
