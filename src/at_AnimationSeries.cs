@@ -266,8 +266,8 @@ public class at_AnimationSeries : MonoBehaviour {
 			if (defaultIdle != null) targetAnimationComponent.CrossFade(defaultIdle.name);
 
 		}else{//backwards-compatibility no start delay defined
-			DoPlayAnim(currentStep);
-			nextAnimTime = dt + animSeries[currentStep].animClip.length;
+			currentPlay = 0;
+			nextAnimTime = dt;
 		}
 		
 		currentStep = -1;
