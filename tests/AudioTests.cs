@@ -107,11 +107,9 @@ public class AudioTests
 			music.faderSpeed = 0.5f;
 			var theme = new GameObject("Theme").AddComponent<at_MusicTrigger>();
 			theme.musicClip = AudioClip.Create("Theme", 60000, 1, 1000, false);
-			battle = new GameObject("Battle");
-			battle.SetActive(false);
+			battle = Play.Inactive("Battle");
 			battle.AddComponent<at_MusicTrigger>().musicClip = AudioClip.Create("Battle", 60000, 1, 1000, false);
-			silence = new GameObject("Silence");
-			silence.SetActive(false);
+			silence = Play.Inactive("Silence");
 			silence.AddComponent<at_MusicTrigger>();
 		});
 		Host.RegisterResource("Theme", AudioClip.Create("Theme", 60000, 1, 1000, false));

@@ -12,20 +12,6 @@ public class EventTests
 		return events;
 	}
 
-	static GameObject Inactive(string name)
-	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		return go;
-	}
-
-	static GameObject Volume(string name)
-	{
-		var volume = new GameObject(name);
-		volume.AddComponent<CapsuleCollider>().isTrigger = true;
-		return volume;
-	}
-
 	[Fact]
 	public void AnEventStepSwitchesItsObjectsOnAndOff()
 	{
@@ -33,7 +19,7 @@ public class EventTests
 		Play.Scene(() =>
 		{
 			door = new GameObject("Door");
-			lamp = Inactive("Lamp");
+			lamp = Play.Inactive("Lamp");
 			var series = new GameObject("Series").AddComponent<at_EventSeries>();
 			series.eventManager = Events(door, lamp).gameObject;
 			series.eventSequence = new[] { new at_EventSeries.eStep { eventStep = 0, eventDelay = 0.5f } };
@@ -77,8 +63,8 @@ public class EventTests
 		Play.Scene(() =>
 		{
 			door = new GameObject("Door");
-			volume = Volume("Doorway");
-			volume.AddComponent<at_EventSingle>().eventManager = Events(door, Inactive("Lamp")).gameObject;
+			volume = Play.Volume("Doorway");
+			volume.AddComponent<at_EventSingle>().eventManager = Events(door, Play.Inactive("Lamp")).gameObject;
 		});
 		Host.Frame(0.1f);
 		Host.SendTrigger(volume, "OnTriggerEnter", new GameObject("Crate").AddComponent<Collider>());
@@ -95,15 +81,15 @@ public class EventTests
 		{
 			door = new GameObject("Door");
 			gate = new GameObject("Gate");
-			volume = Volume("Doorway");
+			volume = Play.Volume("Doorway");
 			var single = volume.AddComponent<at_EventSingle>();
-			single.eventManager = Events(door, Inactive("Lamp")).gameObject;
+			single.eventManager = Events(door, Play.Inactive("Lamp")).gameObject;
 			single.validCollider = new GameObject("Ghost");
 			volume2D = new GameObject("Gateway");
 			volume2D.AddComponent<Collider2D>().isTrigger = true;
 			var single2D = volume2D.AddComponent<at_EventSingle>();
 			single2D.configureFor2D = true;
-			single2D.eventManager = Events(gate, Inactive("Flag")).gameObject;
+			single2D.eventManager = Events(gate, Play.Inactive("Flag")).gameObject;
 		});
 		Host.Frame(0.1f);
 		Assert.Contains(Host.Log, l => l.Contains("Valid Collider has no collider component. Will validate any capsule collider."));
@@ -122,10 +108,10 @@ public class EventTests
 		at_CounterTrigger lone = null;
 		Play.Scene(() =>
 		{
-			exit = Inactive("Exit");
+			exit = Play.Inactive("Exit");
 			player = new GameObject("Player");
 			player.AddComponent<CharacterController>();
-			volume = Volume("Gate");
+			volume = Play.Volume("Gate");
 			var counter = volume.AddComponent<at_CounterTrigger>();
 			counter.targetCount = 2;
 			counter.activateOnComplete = exit;
@@ -148,11 +134,11 @@ public class EventTests
 		at_IntervalTrigger unset = null;
 		Play.Scene(() =>
 		{
-			bell = Inactive("Bell");
+			bell = Play.Inactive("Bell");
 			var regular = new GameObject("Clock").AddComponent<at_IntervalTrigger>();
 			regular.interval = 1f;
 			regular.activateOnTrigger = bell;
-			drip = Inactive("Drip");
+			drip = Play.Inactive("Drip");
 			var ranged = new GameObject("Tap").AddComponent<at_IntervalTrigger>();
 			ranged.intervalMode = at_IntervalTrigger.IntervalMode.Range;
 			ranged.interval = 1f;
@@ -185,7 +171,7 @@ public class EventTests
 		Play.Scene(() =>
 		{
 			on = new GameObject("On");
-			off = Inactive("Off");
+			off = Play.Inactive("Off");
 			foreach (at_LogicalTrigger.LogicalMode mode in System.Enum.GetValues(typeof(at_LogicalTrigger.LogicalMode)))
 			{
 				var logic = new GameObject(mode.ToString()).AddComponent<at_LogicalTrigger>();
@@ -209,8 +195,8 @@ public class EventTests
 		GameObject picker = null, done = null;
 		Play.Scene(() =>
 		{
-			targets = new[] { Inactive("A"), Inactive("B"), Inactive("C") };
-			done = Inactive("Done");
+			targets = new[] { Play.Inactive("A"), Play.Inactive("B"), Play.Inactive("C") };
+			done = Play.Inactive("Done");
 			picker = new GameObject("Picker");
 			var random = picker.AddComponent<at_RandomTrigger>();
 			random.targetArray = targets;
@@ -237,7 +223,7 @@ public class EventTests
 		GameObject picker = null;
 		Play.Scene(() =>
 		{
-			targets = new[] { Inactive("A"), Inactive("B") };
+			targets = new[] { Play.Inactive("A"), Play.Inactive("B") };
 			picker = new GameObject("Picker");
 			var random = picker.AddComponent<at_RandomTrigger>();
 			random.selectionMode = at_RandomTrigger.RandMode.RandomNoRepeat;
@@ -288,8 +274,8 @@ public class EventTests
 		at_InputRelay relay = null;
 		Play.Scene(() =>
 		{
-			torch = Inactive("Torch");
-			flare = Inactive("Flare");
+			torch = Play.Inactive("Torch");
+			flare = Play.Inactive("Flare");
 			relay = new GameObject("Relay").AddComponent<at_InputRelay>();
 			relay.inputs = new[]
 			{
@@ -321,7 +307,7 @@ public class EventTests
 		Play.Scene(() =>
 		{
 			door = new GameObject("Door");
-			var events = Events(door, Inactive("Lamp"));
+			var events = Events(door, Play.Inactive("Lamp"));
 			var call = new GameObject("Call").AddComponent<at_ScriptTrigger>();
 			call.receiverObject = events.gameObject;
 			call.methodToCall = "RequestEventStep";
@@ -372,7 +358,7 @@ public class EventTests
 		GameObject marker = null;
 		Play.Scene(() =>
 		{
-			marker = Inactive("Marker");
+			marker = Play.Inactive("Marker");
 			var log = marker.AddComponent<at_LogTrigger>();
 			log.logString = "entered";
 			log.logOnDeactivate = "left";
@@ -391,7 +377,7 @@ public class EventTests
 		GameObject god = null, map = null;
 		Play.Scene(() =>
 		{
-			god = Inactive("God");
+			god = Play.Inactive("God");
 			map = new GameObject("Map");
 			new GameObject("Cheats").AddComponent<at_CheatManager>().codes = new[]
 			{

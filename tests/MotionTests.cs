@@ -108,8 +108,7 @@ public class MotionTests
 		Play.Scene(() =>
 		{
 			cart = new GameObject("Cart");
-			done = new GameObject("Done");
-			done.SetActive(false);
+			done = Play.Inactive("Done");
 			var series = cart.AddComponent<at_MoverSeries>();
 			series.sequence = new[]
 			{
@@ -155,8 +154,7 @@ public class MotionTests
 			carry.targetGO = cup;
 			carry.targetParent = tray;
 			carry.parentDelay = 0.5f;
-			drop = new GameObject("Drop");
-			drop.SetActive(false);
+			drop = Play.Inactive("Drop");
 			drop.AddComponent<at_ParentTrigger>().targetGO = cup;
 		});
 		Host.Run(0.7f, 0.1f);
@@ -253,8 +251,7 @@ public class MotionTests
 		GameObject fan = null, crate = null, player = null;
 		Play.Scene(() =>
 		{
-			fan = new GameObject("Fan");
-			fan.AddComponent<CapsuleCollider>().isTrigger = true;
+			fan = Play.Volume("Fan");
 			var thruster = fan.AddComponent<at_VolumeThruster>();
 			thruster.thrustVector = new Vector3(0f, 0f, 2f);
 			thruster.thrustMagnitude = 10f;

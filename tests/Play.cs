@@ -12,6 +12,21 @@ static class Play
 		SceneManager.LoadScene("Test");
 	}
 
+	public static GameObject Inactive(string name)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>A trigger volume: an object with a capsule collider set as trigger.</summary>
+	public static GameObject Volume(string name)
+	{
+		var volume = new GameObject(name);
+		volume.AddComponent<CapsuleCollider>().isTrigger = true;
+		return volume;
+	}
+
 	/// <summary>An object with an audio source holding a clip of the given seconds.</summary>
 	public static GameObject Sound(string name, float seconds)
 	{

@@ -32,8 +32,7 @@ public class RenderTests
 			main = NewCamera("Main Camera", "MainCamera");
 			wide = NewCamera("Wide");
 			close = NewCamera("Close");
-			done = new GameObject("Done");
-			done.SetActive(false);
+			done = Play.Inactive("Done");
 			cine = new GameObject("Cinematic").AddComponent<at_CameraManager>();
 			cine.cineCuts = new[] { new at_CameraManager.CineCutCam { cutToCam = wide, cutDuration = 1f }, new at_CameraManager.CineCutCam { cutToCam = close, cutDuration = 1f } };
 			cine.activateOnComplete = done;
@@ -227,8 +226,7 @@ public class RenderTests
 		GameObject done = null;
 		Play.Scene(() =>
 		{
-			done = new GameObject("Done");
-			done.SetActive(false);
+			done = Play.Inactive("Done");
 			var anim = new GameObject("Flip").AddComponent<at_TextureAnimator>();
 			anim.animTextures = frames;
 			anim.animMaterial = screen;
@@ -277,8 +275,7 @@ public class RenderTests
 			loop.particleSystemObject = smoke;
 			loop.particleAction = at_ParticleTrigger.ParticleAction.Loop;
 			loop.actionDelay = 0.5f;
-			stop = new GameObject("Stop");
-			stop.SetActive(false);
+			stop = Play.Inactive("Stop");
 			stop.AddComponent<at_ParticleTrigger>().particleSystemObject = smoke;
 			stop.GetComponent<at_ParticleTrigger>().particleAction = at_ParticleTrigger.ParticleAction.Stop;
 		});

@@ -23,13 +23,11 @@ public class ScreenTests
 		Play.Scene(() =>
 		{
 			coins = Economy("Coins", at_EconomyManager.econType.IntegerNum, 0f, 4f);
-			door = new GameObject("Door");
-			door.SetActive(false);
+			door = Play.Inactive("Door");
 			coins.economyMarks = new[] { new at_EconomyManager.EconPoint { markValue = 3f, onMarkTrigger = door } };
 			player = new GameObject("Player");
 			player.AddComponent<CharacterController>();
-			volume = new GameObject("Coin");
-			volume.AddComponent<CapsuleCollider>().isTrigger = true;
+			volume = Play.Volume("Coin");
 			var trigger = volume.AddComponent<at_EconomyTrigger>();
 			trigger.economyManager = coins;
 			trigger.triggerAmount = 2f;
@@ -58,8 +56,7 @@ public class ScreenTests
 		Play.Scene(() =>
 		{
 			timer = Economy("Timer", at_EconomyManager.econType.TimeMinSecHun, 20f, 20f);
-			alarm = new GameObject("Alarm");
-			alarm.SetActive(false);
+			alarm = Play.Inactive("Alarm");
 			timer.economyMarks = new[] { new at_EconomyManager.EconPoint { markValue = 17.5f, onMarkTrigger = alarm } };
 			var start = new GameObject("Start").AddComponent<at_EconomyTrigger>();
 			start.economyManager = timer;
@@ -122,8 +119,7 @@ public class ScreenTests
 			var step = new GameObject("Show map").AddComponent<at_HUDTrigger>();
 			step.hudManager = hud.gameObject;
 			step.hudItem = 1;
-			fade = new GameObject("Fade map");
-			fade.SetActive(false);
+			fade = Play.Inactive("Fade map");
 			var fader = fade.AddComponent<at_HUDTrigger>();
 			fader.hudManager = hud.gameObject;
 			fader.hudItem = 1;
@@ -156,8 +152,7 @@ public class ScreenTests
 		at_TypeBox box = null;
 		Play.Scene(() =>
 		{
-			next = new GameObject("Next");
-			next.SetActive(false);
+			next = Play.Inactive("Next");
 			box = new GameObject("Box").AddComponent<at_TypeBox>();
 			box.textToDisplay = "<b>Hi</b> there";
 			box.displayDelay = 0f;
