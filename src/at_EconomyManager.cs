@@ -354,14 +354,15 @@ The OnGUI() function constructs the display value of the economy value audited h
 		int theMin = 0;
 		// Pad character for the two-digit minutes, seconds and hundredths fields.
 		char zero = char.Parse("0");
+		// Counted in whole hundredths, so 75.7 gives minutes 1, seconds 15 and hundredths 70.
+		int hundredths = Mathf.RoundToInt (economyCount * 100);
 
 		//Don't do the minutes display if this isn't a minute type
 		if (economyType != econType.TimeSec)
-			theMin = Mathf.RoundToInt (economyCount * 100) / 6000;
+			theMin = hundredths / 6000;
 		
-		// Counted in whole hundredths, so 75.7 gives minutes 1, seconds 15 and hundredths 70.
-		int theSec = Mathf.RoundToInt (economyCount * 100) / 100 - (theMin * 60);
-		int theHun = Mathf.RoundToInt (economyCount * 100) % 100;
+		int theSec = hundredths / 100 - (theMin * 60);
+		int theHun = hundredths % 100;
 
 		//Mins:Secs:Hundredths
 		if (economyType == econType.TimeMinSecHun) displayText.text = theMin.ToString().PadLeft(2, zero) + ":" + theSec.ToString().PadLeft(2, zero) + "." + theHun.ToString().PadLeft(2, zero);
