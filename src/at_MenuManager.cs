@@ -96,13 +96,13 @@ public class at_MenuManager : MonoBehaviour
 	at_SceneManager sceneMgr;
 	
 	// Initialize the button toggle state
-	void Start()
+	void Awake()
 	{
 		screenWidth = Screen.width;
 		screenHeight = Screen.height;
 
-		// Pressed states and edited text are reset on start, so values saved in the scene never
-		// carry over into play.
+		// Pressed states and edited text are reset before any Start, so values saved in the scene
+		// never carry over into play and the Scene Manager's Start can mark its Cycle buttons.
 		for (int idx = 0; idx < buttons.Length; idx++)
 			buttons[idx].buttonPressed = false;
 		

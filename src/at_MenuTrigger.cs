@@ -31,6 +31,9 @@ public class at_MenuTrigger : MonoBehaviour
     {
         // Each failed check below disables the component, and Update then never runs, so the
         // per-frame loops can assume a Menu Manager, a non-empty control list and matched labels.
+        // A menu destroyed as a duplicate on returning to its scene gives way to the kept one.
+        if (menuManager == null)
+            menuManager = FindObjectOfType(typeof(at_MenuManager)) as at_MenuManager;
         if (menuManager == null)
         {
             if (logging)
@@ -126,6 +129,8 @@ public class at_MenuTrigger : MonoBehaviour
             {
                 foreach (at_MenuManager.MenuButton btn in menuManager.buttons)
                 {
+                    if (btn.buttonLabel != buttonControls[i].buttonLabel)
+                        continue;
                     if (buttonControls[i].buttonAction == ButtonAct.activeMatchPress)
                         buttonControls[i].targetObject.SetActive(btn.buttonPressed);
                     else

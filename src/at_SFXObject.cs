@@ -24,8 +24,12 @@ public class at_SFXObject : MonoBehaviour
 		// Every AudioSource on this object is muted together by Mute.
 		audioSources = gameObject.GetComponents<AudioSource>();
 		if (audioSources.Length == 0 && logging) Debug.LogWarning("--- SFXObject [Start] : " + this.gameObject + " is not a valid audio object as it has no Audio Source components attached. Will ignore.");
-		// Registration happens in Awake, so a Scene Manager present at scene load can apply mute
-		// settings from the start.
+	}
+	
+	void Start () 
+	{
+		// Registration happens in Start, once a duplicate Scene Manager brought in by a scene load is
+		// gone, so the kept one applies its mute settings.
 		at_SceneManager sceneManager = FindObjectOfType(typeof(at_SceneManager)) as at_SceneManager;
 		if (sceneManager != null) sceneManager.RegisterSFX(this);
 		else if (logging) Debug.LogWarning("--- SFXObject [Start] : " + this.gameObject + " Scene Manager object not found in scene to register this SFX Object. Will ignore.");

@@ -46,7 +46,15 @@ public class at_SceneManager : MonoBehaviour {
 		// Added before Start so duplicates carried in by later scene loads can be resolved by
 		// name.
 		if (ours == null) gameObject.AddComponent<at_SingletonByName>();
+		// A menu found at runtime is kept single too
+		if (menu == null) menu = FindObjectOfType (typeof(at_MenuManager)) as at_MenuManager;
 		if (menu != null && menu.gameObject.GetComponent<at_SingletonByName>() == null) menu.gameObject.AddComponent<at_SingletonByName>();
+		// Music and captions objects defined here are kept across loads like the ones Start creates
+		foreach (GameObject given in new GameObject[] { musicObject, captionsObject }) {
+			if (given == null) continue;
+			DontDestroyOnLoad (given);
+			if (given.GetComponent<at_SingletonByName>() == null) given.AddComponent<at_SingletonByName>();
+		}
 	}
 	
 	/// <summary>
@@ -421,8 +429,8 @@ public class at_SceneManager : MonoBehaviour {
 		int sfxID = -1;	
 	
 		// Check object SFX type
-		if (FindConfig (OptionMap.Voice) > -1 && FindConfig (OptionMap.Interface) > -1 && FindConfig (OptionMap.Movie) > -1) {
-			// This game has movie, voice and interface options, so look for the appropriate SFX ID
+		if (FindConfig (OptionMap.Voice) > -1 || FindConfig (OptionMap.Interface) > -1 || FindConfig (OptionMap.Movie) > -1) {
+			// This game has movie, voice or interface options, so look for the appropriate SFX ID
 			switch (source.soundType) {
 			case at_SFXObject.SoundType.SFX:
 				sfxID = FindConfig (OptionMap.SFX);

@@ -11,14 +11,13 @@ public class SceneTests
 	static readonly string[] labels = { "SFX", "Voice", "Music", "Captions", "Easy", "Play", "Quit", "Nowhere" };
 	static Texture2D loading;
 
-	/// <summary>A menu scene as a designer sets it up: a menu of buttons in a column, a scene manager with a control for each, a loading screen switch and two tagged sounds.</summary>
-	static void BuildMenuScene()
+	/// <summary>A menu scene as a designer sets it up: a scene manager with a control for each button of a menu made after it, a loading screen switch and two tagged sounds.</summary>
+	static at_SceneManager BuildMenuScene()
 	{
-		var menu = new GameObject("Menu").AddComponent<at_MenuManager>();
+		var manager = new GameObject("SceneManager").AddComponent<at_SceneManager>();
+		var menu = manager.menu = new GameObject("Menu").AddComponent<at_MenuManager>();
 		menu.buttonPressSfx = AudioClip.Create("click", 4410, 1, 44100, false);
 		menu.buttons = new at_MenuManager.MenuButton[labels.Length];
-		var manager = new GameObject("SceneManager").AddComponent<at_SceneManager>();
-		manager.menu = menu;
 		for (int i = 0; i < labels.Length; i++)
 		{
 			menu.buttons[i] = new at_MenuManager.MenuButton { buttonLabel = labels[i], buttonAltLabel = labels[i] + " Off", buttonTop = i * 0.1f, buttonWidth = 0.2f, buttonHeight = 0.1f, disableButtons = new int[0] };
@@ -36,18 +35,26 @@ public class SceneTests
 		manager.controls[7].buttonAction = at_SceneManager.ButtonAction.LoadLevel;
 		manager.controls[7].levelName = "Unregistered";
 		new GameObject("Loading").AddComponent<at_LoadingScreenSwitch>().loadingScreenTexture = loading = new Texture2D(4, 4);
-		foreach (var type in new[] { at_SFXObject.SoundType.SFX, at_SFXObject.SoundType.Voice })
-		{
-			var sound = new GameObject(type.ToString());
-			sound.AddComponent<AudioSource>();
-			sound.AddComponent<at_SFXObject>().soundType = type;
-		}
+		foreach (var type in new[] { at_SFXObject.SoundType.SFX, at_SFXObject.SoundType.Voice }) TaggedSound(type.ToString(), type);
+		return manager;
 	}
 
-	static void StartInMenu()
+	static AudioSource TaggedSound(string name, at_SFXObject.SoundType type)
+	{
+		var sound = new GameObject(name).AddComponent<AudioSource>();
+		sound.gameObject.AddComponent<at_SFXObject>().soundType = type;
+		return sound;
+	}
+
+	/// <summary>Loads the menu scene, with what the designer adds to its scene manager, and runs two frames.</summary>
+	static void StartInMenu(System.Action<at_SceneManager> designer = null)
 	{
 		Host.Reset();
-		Host.RegisterScene("Menu", BuildMenuScene);
+		Host.RegisterScene("Menu", () =>
+		{
+			at_SceneManager manager = BuildMenuScene();
+			designer?.Invoke(manager);
+		});
 		Host.RegisterScene("Level", () => new GameObject("Floor"));
 		SceneManager.LoadScene("Menu");
 		Host.Run(0.2f, 0.1f);
@@ -83,6 +90,11 @@ public class SceneTests
 		Assert.False(Muted("SFX"));
 		Host.Frame(0.1f);
 		Assert.Equal("SFX", DrawnButton(0));
+
+		ClickButton("Voice");
+		AudioSource late = TaggedSound("Late voice", at_SFXObject.SoundType.Voice);
+		Host.Frame(0.1f);
+		Assert.True(late.mute);
 	}
 
 	[Fact]
@@ -108,10 +120,21 @@ public class SceneTests
 	}
 
 	[Fact]
-	public void ALoadLevelControlShowsTheLoadingScreenAndReturningKeepsOneSceneManagerAndMenu()
+	public void ALoadLevelControlShowsTheLoadingScreenAndReturningKeepsTheSceneManagerMenuMusicAndOptions()
 	{
-		StartInMenu();
+		GameObject lamp = null;
+		StartInMenu(manager =>
+		{
+			// A music object given, the menu left to be found, and a menu trigger on this scene's menu
+			manager.musicObject = new GameObject("Music");
+			manager.musicObject.AddComponent<at_MusicManager>();
+			var trigger = new GameObject("Trigger").AddComponent<at_MenuTrigger>();
+			trigger.menuManager = manager.menu;
+			trigger.buttonControls = new[] { new at_MenuTrigger.ButtonControl { buttonLabel = "SFX", buttonAction = at_MenuTrigger.ButtonAct.activeOppositePress, targetObject = lamp = new GameObject("Lamp") } };
+			manager.menu = null;
+		});
 		var first = Object.FindObjectOfType<at_SceneManager>();
+		ClickButton("SFX");
 
 		ClickButton("Nowhere");
 		Host.Run(0.3f, 0.1f);
@@ -130,7 +153,9 @@ public class SceneTests
 		Assert.Same(first, Assert.Single(Object.FindObjectsOfType(typeof(at_SceneManager))));
 		Assert.Same(first.menu, Assert.Single(Object.FindObjectsOfType(typeof(at_MenuManager))));
 		Assert.True(first.menu.enabled);
-		Assert.Single(Object.FindObjectsOfType(typeof(at_MusicManager)));
+		Assert.Same(first.musicObject, ((at_MusicManager)Assert.Single(Object.FindObjectsOfType(typeof(at_MusicManager)))).gameObject);
+		Assert.True(Muted("SFX"));
+		Assert.False(lamp.activeSelf);
 	}
 
 	[Fact]
@@ -149,9 +174,15 @@ public class SceneTests
 	}
 
 	[Fact]
-	public void AMenuTriggerActivatesItsTargetWhenTheButtonIsPressed()
+	public void AMenuTriggerActivatesItsTargetWhenTheButtonIsPressedOrFollowsItsState()
 	{
 		StartInMenu();
+		ClickButton("SFX");
+		var lamp = Play.Inactive("Lamp");
+		lamp.AddComponent<at_LogTrigger>().logString = "Lamp on";
+		var follower = new GameObject("Follower").AddComponent<at_MenuTrigger>();
+		follower.menuManager = Object.FindObjectOfType<at_MenuManager>();
+		follower.buttonControls = new[] { new at_MenuTrigger.ButtonControl { buttonLabel = "Voice", buttonAction = at_MenuTrigger.ButtonAct.activeMatchPress, targetObject = lamp } };
 		var door = new GameObject("Door");
 		door.SetActive(false);
 		var trigger = new GameObject("Trigger").AddComponent<at_MenuTrigger>();
@@ -163,10 +194,14 @@ public class SceneTests
 		Host.Run(0.2f, 0.1f);
 		Assert.False(door.activeSelf);
 		Assert.False(unmatched.enabled);
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Lamp on"));
 
 		ClickButton("Music");
 		Host.Frame(0.1f);
 		Assert.True(door.activeSelf);
+		ClickButton("Voice");
+		Host.Run(0.2f, 0.1f);
+		Assert.True(lamp.activeSelf);
 	}
 
 	[Fact]
@@ -201,8 +236,10 @@ public class SceneTests
 		var trigger = new GameObject("Exit").AddComponent<at_SceneTrigger>();
 		trigger.sceneName = "Level";
 		trigger.relayDelay = 0.5f;
+		new GameObject("Typo").AddComponent<at_SceneTrigger>().sceneName = "Levle";
 		Host.Run(0.4f, 0.1f);
 		Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+		Assert.DoesNotContain(Host.Drawn, d => d.texture == loading);
 		Host.Run(0.5f, 0.1f);
 		Assert.Equal("Level", SceneManager.GetActiveScene().name);
 

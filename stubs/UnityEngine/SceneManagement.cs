@@ -24,9 +24,10 @@ namespace UnityEngine.SceneManagement
 		/// <summary>Loads at the end of the frame, or at once outside a frame.</summary>
 		public static void LoadScene(string sceneName) { World.RequestLoad(sceneName, null); }
 
-		/// <summary>Loads at the end of the next frame; the operation is done from then on.</summary>
+		/// <summary>Loads at the end of the next frame; the operation is done from then on. Null for an unknown scene.</summary>
 		public static AsyncOperation LoadSceneAsync(string sceneName)
 		{
+			if (!World.CanLoad(sceneName)) return null;
 			var operation = new AsyncOperation();
 			World.RequestLoad(sceneName, operation);
 			return operation;

@@ -462,13 +462,18 @@ namespace UnityEngine
 			pendingLoadFrame = frameCount;
 		}
 
+		/// <summary>True for a registered scene; otherwise the engine's error is logged.</summary>
+		internal static bool CanLoad(string name)
+		{
+			if (scenes.ContainsKey(name)) return true;
+			Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+			return false;
+		}
+
 		static void Load(string name, AsyncOperation operation)
 		{
-			if (!scenes.TryGetValue(name, out Action build))
-			{
-				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
-				return;
-			}
+			if (!CanLoad(name)) return;
+			Action build = scenes[name];
 			foreach (GameObject go in objects.ToArray())
 				if (go.transform.parent == null && !go.keptOnLoad) DestroyNow(go);
 			ProcessDestroys();
