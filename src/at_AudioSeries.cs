@@ -171,9 +171,7 @@ public class at_AudioSeries : MonoBehaviour
 		// Play the step
 		else 
 		{
-			// This runs before the null check below, so a missing entry in the sequence throws
-			// here instead of reaching the logged abort.
-			thisAudio = audioSteps[currentStep].audioSequence[currentAudio].GetComponent<AudioSource>();
+			if (audioSteps[currentStep].audioSequence[currentAudio] != null) thisAudio = audioSteps[currentStep].audioSequence[currentAudio].GetComponent<AudioSource>();
 			if (!currentPlaying) 
 			{
 				if (audioSteps[currentStep].audioSequence[currentAudio] == null || thisAudio == null) 
@@ -182,8 +180,14 @@ public class at_AudioSeries : MonoBehaviour
 					this.enabled = false;
 					return;
 				}
+				// An audio object with no clip was ignored at Start, so it is skipped
+				if (thisAudio.clip == null)
+				{
+					currentAudio ++;
+					LockToAudioParent();
+				}
 				// If the clip is somehow activated externally, start sequence
-				if (thisAudio.isPlaying) currentPlaying = true;
+				else if (thisAudio.isPlaying) currentPlaying = true;
 				else
 				{
 					// Activating the object starts its clip; currentPlaying is set on a later

@@ -133,8 +133,8 @@ public class at_AudioSingle : MonoBehaviour
 			}
 			return;
 		}
-		// Initial play of non-looping on a start delay
-		if (loopDelay == 0f && (origLoop || (!origLoop && !hasPlayed)) && now > startDelay) 
+		// Initial play of non-looping on a start delay, or a loop with no gap at all
+		if (loopDelay == 0f && maxLoopDelay == 0f && (origLoop || (!origLoop && !hasPlayed)) && now > startDelay) 
 		{
 			DelayedPlay();
 			return;

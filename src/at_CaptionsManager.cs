@@ -72,6 +72,8 @@ public class at_CaptionsManager : MonoBehaviour
 	private bool logging;
 	
 	private bool safetyLogging;
+	
+	private bool started;
 
 
 	// ------------------------------------------------------------------------
@@ -112,7 +114,8 @@ public class at_CaptionsManager : MonoBehaviour
 	void HandleSceneLoad (Scene sceneLoaded, LoadSceneMode loadMode)
 	{
 		// A series loaded in an earlier scene is cleared so that it does not go on playing in the
-		// new scene.
+		// new scene. The load of this manager's own scene comes before its Start and keeps its own.
+		if (!started) return;
 		captions = null;
 		captionString = "";
 	}
@@ -152,6 +155,7 @@ public class at_CaptionsManager : MonoBehaviour
 		}
 		
 		ResetBirthTime ();
+		started = true;
 	}
 	
 	

@@ -52,6 +52,8 @@ public class at_MusicManager : MonoBehaviour
 	public void MuteAudio(bool mute)
 	{
 		audioMute = mute;
+		// Before Start makes the channels the mute is only saved; Start applies it to them.
+		if (channelA == null) return;
 		// A channel that has a clip is unmuted; one without a clip is muted as well.
 		if (!mute && channelA.clip != null) channelA.mute = false;
 		else channelA.mute = mute;

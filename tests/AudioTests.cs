@@ -42,7 +42,9 @@ public class AudioTests
 			done.SetActive(false);
 			var series = new GameObject("Series").AddComponent<at_AudioSeries>();
 			series.audioSteps.Add(new at_AudioSeries.Step { audioSequence = new List<GameObject> { first } });
-			series.audioSteps.Add(new at_AudioSeries.Step { audioSequence = new List<GameObject> { second }, timePadding = 0.5f, activateOnStep = door });
+			var silent = new GameObject("Silent");
+			silent.AddComponent<AudioSource>();
+			series.audioSteps.Add(new at_AudioSeries.Step { audioSequence = new List<GameObject> { second, silent }, timePadding = 0.5f, activateOnStep = door });
 			series.activateOnComplete = done;
 		});
 		Host.Run(0.5f, 0.1f);
@@ -60,13 +62,17 @@ public class AudioTests
 	[Fact]
 	public void AnAudioSingleReplaysAfterEachLoopGap()
 	{
-		AudioSource chime = null;
+		AudioSource chime = null, bell = null;
 		Play.Scene(() =>
 		{
 			chime = Play.Sound("Chime", 1f).GetComponent<AudioSource>();
 			chime.loop = true;
 			chime.playOnAwake = false;
 			chime.gameObject.AddComponent<at_AudioSingle>().loopDelay = 1f;
+			bell = Play.Sound("Bell", 0.5f).GetComponent<AudioSource>();
+			bell.loop = true;
+			bell.playOnAwake = false;
+			bell.gameObject.AddComponent<at_AudioSingle>().maxLoopDelay = 2f;
 		});
 		Host.Run(0.5f, 0.1f);
 		Assert.True(chime.isPlaying);
@@ -74,6 +80,16 @@ public class AudioTests
 		Assert.False(chime.isPlaying);
 		Host.Run(0.8f, 0.1f);
 		Assert.True(chime.isPlaying);
+
+		// With no Loop Delay, Max Loop Delay still keeps a random gap: the bell is silent two frames running
+		bool gap = false, wasSilent = false;
+		for (int i = 0; i < 100 && !gap; i++)
+		{
+			Host.Frame(0.1f);
+			gap = wasSilent && !bell.isPlaying;
+			wasSilent = !bell.isPlaying;
+		}
+		Assert.True(gap);
 	}
 
 	[Fact]
@@ -114,8 +130,10 @@ public class AudioTests
 		});
 		Host.RegisterResource("Theme", AudioClip.Create("Theme", 60000, 1, 1000, false));
 		Host.RegisterResource("Battle", AudioClip.Create("Battle", 60000, 1, 1000, false));
+		music.MuteAudio(true);
 		Host.Run(1f, 0.1f);
 		var channels = music.GetComponents<AudioSource>();
+		Assert.True(channels[1].mute);
 		Assert.Equal(1f, music.fader);
 		Assert.Equal("Theme", channels[1].clip.name);
 		Assert.Equal(1f, channels[1].volume);
@@ -137,12 +155,13 @@ public class AudioTests
 	}
 
 	[Fact]
-	public void CaptionsFromATriggerAreDrawnInTurnForTheirDurationsAndNotWhileMuted()
+	public void CaptionsOfTheManagerAndFromATriggerAreDrawnInTurnForTheirDurationsAndNotWhileMuted()
 	{
 		at_CaptionsManager captions = null;
 		Play.Scene(() =>
 		{
 			captions = new GameObject("Captions").AddComponent<at_CaptionsManager>();
+			captions.captions = new[] { new at_CaptionsManager.Caption { captionSpeaker = "Narrator", captionText = "Once", captionDuration = 0.25f } };
 			var trigger = new GameObject("Dialogue").AddComponent<at_CaptionsTrigger>();
 			trigger.captionsDelay = 0.5f;
 			trigger.captions = new[]
@@ -151,9 +170,11 @@ public class AudioTests
 				new at_CaptionsManager.Caption { captionSpeaker = "Host", captionText = "Bye", captionDuration = 1f },
 			};
 		});
-		Host.Run(0.5f, 0.1f);
+		Host.Run(0.3f, 0.1f);
+		Assert.Contains(Host.Drawn, d => d.text == "Narrator: Once");
+		Host.Run(0.3f, 0.1f);
 		Assert.Empty(Host.Drawn);
-		Host.Run(0.5f, 0.1f);
+		Host.Run(0.4f, 0.1f);
 		Assert.Contains(Host.Drawn, d => d.text == "Guide: Hello");
 		Host.Run(1.4f, 0.1f);
 		Assert.Contains(Host.Drawn, d => d.text == "Host: Bye");
@@ -184,7 +205,7 @@ public class AudioTests
 				actions[action] = trigger.gameObject;
 			}
 		});
-		Host.Frame(0.1f);
+		Host.Run(1f, 0.1f);
 		var sound = screen.GetComponent<AudioSource>();
 		Assert.True(movie.isPlaying);
 		Assert.True(sound.isPlaying);
@@ -193,6 +214,10 @@ public class AudioTests
 		actions[at_MovieTrigger.MovieAction.Pause].SetActive(true);
 		Host.Frame(0.1f);
 		Assert.False(movie.isPlaying);
+		Assert.False(sound.isPlaying);
+		// Played again, the sound goes on from where it was paused
+		new GameObject("Resume").AddComponent<at_MovieTrigger>().movieScreen = screen;
+		Host.Run(9.5f, 0.1f);
 		Assert.False(sound.isPlaying);
 
 		actions[at_MovieTrigger.MovieAction.Replay].SetActive(true);
@@ -207,13 +232,18 @@ public class AudioTests
 		at_AudioFader fader = null;
 		at_MusicTrigger trigger = null;
 		at_AudioSingle single = null;
+		at_AudioSeries series = null;
 		Play.Scene(() =>
 		{
 			fader = new GameObject("Fader").AddComponent<at_AudioFader>();
 			trigger = new GameObject("Trigger").AddComponent<at_MusicTrigger>();
 			single = new GameObject("Single").AddComponent<at_AudioSingle>();
+			series = new GameObject("Series").AddComponent<at_AudioSeries>();
+			series.audioSteps.Add(new at_AudioSeries.Step { audioSequence = new List<GameObject> { Play.Sound("Blip", 0.2f), null } });
 		});
-		Host.Frame(0.1f);
+		Host.Run(0.5f, 0.1f);
+		Assert.False(series.enabled);
+		Assert.Contains("Error: --- AudioSeries [Update] : Series Step  an Audio Sequence reference is missing or invalid. Aborting.", Host.Log);
 		Assert.False(fader.enabled);
 		Assert.False(trigger.enabled);
 		Assert.False(single.enabled);

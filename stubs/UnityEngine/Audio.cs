@@ -36,12 +36,13 @@ namespace UnityEngine
 
 		public bool isPlaying { get { return playing && !paused; } }
 
+		/// <summary>Plays from the start, or resumes a paused source where it was paused.</summary>
 		public void Play()
 		{
 			if (!isActiveAndEnabled || clip == null) return;
+			if (!paused) playedTime = 0f;
 			playing = true;
 			paused = false;
-			playedTime = 0f;
 		}
 
 		public void Pause() { paused = playing; }
