@@ -27,6 +27,8 @@ bool logging; //A variable to hold whether the game is a debug build or not.
 
 int currentCount;
 
+bool reset; //Set by OnEnable; Update deactivates this object, which cannot be done while it is being activated.
+
 //--- Awake() ---//
 
 void Awake(){
@@ -40,11 +42,19 @@ void OnEnable(){
 		// With Count On Activate, every enable of this object counts as one hit, including the
 		// first enable when the scene loads.
 		currentCount ++;
-		// Any enable that does not reach the target immediately deactivates this object again, so
-		// another script can enable it repeatedly to count. Once the count passes the target,
-		// equality never holds again and further enables only switch it off.
+		// Every enable deactivates this object again in Update, so another script can enable it
+		// repeatedly to count. Once the count passes the target, equality never holds again.
 		if (currentCount == targetCount && activateOnComplete != null) activateOnComplete.SetActive (true);
-		else gameObject.SetActive (false);
+		reset = true;
+	}
+}
+
+//--- Update() ---//
+
+void Update(){
+	if (reset){
+		reset = false;
+		gameObject.SetActive (false);
 	}
 }
 
@@ -99,16 +109,12 @@ The Start() function on checks the values of the Start() and top-level propertie
 		if (countOnActivate && logging) Debug.LogWarning("--- CounterTrigger [Start] : " + gameObject.name + " is set to Count On Activate but has Valid Collider defined as well. Will ignore colliders.");
 	}
 		
-	// Start runs after the first OnEnable, so a count added there by Count On Activate is
-	// discarded here.
-	currentCount = 0;
-	
 	//Doesn't really make sense to have a target count of zero.
-	if (targetCount <= currentCount){
+	if (targetCount < 1){
 		// A target of zero or less could never be reached by an increasing count; for example 0
 		// becomes 1.
-		if (logging) Debug.LogWarning("--- CounterTrigger [Start] : " + gameObject.name + " Target Count is less than or equal to current count. Resetting Target Count to " + (currentCount + 1));
-		targetCount = currentCount + 1;
+		if (logging) Debug.LogWarning("--- CounterTrigger [Start] : " + gameObject.name + " Target Count is less than one. Resetting Target Count to 1");
+		targetCount = 1;
 	}
 }
 
@@ -120,8 +126,8 @@ void OnTriggerEnter(Collider c){
 	
 	Collider colliderTrigger = null;
 	
-	//Configure for 2D colliders?
-	if (configureFor2D) return;
+	//Disabled by Start, or configured for 2D colliders?
+	if (!enabled || configureFor2D) return;
 	
 	//Counting on activate only?
 	if (countOnActivate) return;
@@ -148,8 +154,8 @@ void OnTriggerEnter2D(Collider2D c){
 	//--- counterObject ---//
 	
 	Collider2D colliderTrigger = null;
-	//Configure for 2D colliders?
-	if (!configureFor2D) return;
+	//Disabled by Start, or configured for 3D colliders?
+	if (!enabled || !configureFor2D) return;
 	
 	//Counting on activate only?
 	if (countOnActivate) return;

@@ -22,6 +22,12 @@ public class at_HUDTrigger : MonoBehaviour
 	// Whether component should generate debug messages
 	bool logging;
 	
+	// Whether Start has fired the first trigger; later ones fire through OnEnable
+	bool started;
+	
+	// Set by DoTrigger; Update deactivates the object, which cannot be done while it is being activated
+	bool reset;
+	
 	void Awake()
 	{
 		logging = Debug.isDebugBuild;
@@ -31,7 +37,16 @@ public class at_HUDTrigger : MonoBehaviour
 	{
 		// The enabled check keeps a trigger disabled by Start's validation from firing when its
 		// object is reactivated.
-		if ((resetOnTrigger) && (enabled)) DoTrigger();
+		if ((resetOnTrigger) && (enabled) && (started)) DoTrigger();
+	}
+	
+	void Update()
+	{
+		if (reset)
+		{
+			reset = false;
+			gameObject.SetActive(false);
+		}
 	}
 	
 	void Start()
@@ -54,6 +69,7 @@ public class at_HUDTrigger : MonoBehaviour
 		
 		// Fires once at startup; DoTrigger then turns off this component or its object, so it only
 		// fires again through OnEnable.
+		started = true;
 		if (enabled) DoTrigger();
 	}
 
@@ -73,7 +89,7 @@ public class at_HUDTrigger : MonoBehaviour
 				
 				// Disable this component or the whole game object
 				if (resetOnTrigger)
-					gameObject.SetActive(false);
+					reset = true;
 				else
 					enabled = false;
 			}

@@ -52,6 +52,11 @@ public class at_MathRelay : MonoBehaviour
 	/// validating again.
 	/// </summary>
 	private bool validSetup;
+	/// <summary>
+	/// Set when a reactivation completes; Update deactivates the object, which cannot be done while
+	/// it is being activated.
+	/// </summary>
+	private bool reset;
 
 	///
 	/// MONOBEHAVIOUR METHODS
@@ -71,8 +76,21 @@ public class at_MathRelay : MonoBehaviour
 			if (validSetup && resetOnComplete)
 					{
 					// On the first enable validSetup is still false, so this waits for Start;
-					// after that, each reactivation recomputes.
+					// after that, each reactivation recomputes and completes as Start does.
 					DoMath ();
+					if (activateOnComplete != null) activateOnComplete.SetActive (true);
+					reset = true;
+					}
+			}
+
+	// Update is called each frame
+	private void Update ()
+			{
+			// if a reactivation completed
+			if (reset)
+					{
+					reset = false;
+					gameObject.SetActive (false);
 					}
 			}
 
@@ -181,7 +199,7 @@ public class at_MathRelay : MonoBehaviour
 					}
 
 			// if we have a valid destination
-			if (scriptDestination != null && propertyDestination != null)
+			if (scriptDestination != null && propertyDestination != "")
 					{
 					// complete the relay
 					System.Reflection.FieldInfo destinationField = scriptDestination.GetType ().GetField (propertyDestination);

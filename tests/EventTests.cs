@@ -102,13 +102,21 @@ public class EventTests
 	}
 
 	[Fact]
-	public void ACounterTriggerActivatesItsTargetWhenItsValidColliderHasEnteredEnoughTimes()
+	public void ACounterTriggerActivatesItsTargetWhenItsValidColliderHasEnteredOrItHasBeenActivatedEnoughTimes()
 	{
-		GameObject exit = null, volume = null, player = null;
-		at_CounterTrigger lone = null;
+		GameObject exit = null, volume = null, player = null, vault = null, lever = null;
+		at_CounterTrigger lone = null, blind = null;
 		Play.Scene(() =>
 		{
-			exit = Play.Inactive("Exit");
+			vault = Play.Inactive("Vault");
+			lever = Play.Inactive("Lever");
+			var pulls = lever.AddComponent<at_CounterTrigger>();
+			pulls.countOnActivate = true;
+			pulls.targetCount = 3;
+			pulls.activateOnComplete = vault;
+			blind = Play.Volume("Blind").AddComponent<at_CounterTrigger>();
+			blind.activateOnComplete = exit = Play.Inactive("Exit");
+			blind.validCollider = new GameObject("Ghost");
 			player = new GameObject("Player");
 			player.AddComponent<CharacterController>();
 			volume = Play.Volume("Gate");
@@ -120,11 +128,24 @@ public class EventTests
 		});
 		Host.Frame(0.1f);
 		Assert.False(lone.enabled);
+		Assert.False(blind.enabled);
+		var crate = new GameObject("Crate").AddComponent<Collider>();
 		Host.SendTrigger(volume, "OnTriggerEnter", player.GetComponent<Collider>());
-		Host.SendTrigger(volume, "OnTriggerEnter", new GameObject("Crate").AddComponent<Collider>());
+		Host.SendTrigger(volume, "OnTriggerEnter", crate);
+		Host.SendTrigger(blind.gameObject, "OnTriggerEnter", crate);
 		Assert.False(exit.activeSelf);
 		Host.SendTrigger(volume, "OnTriggerEnter", player.GetComponent<Collider>());
 		Assert.True(exit.activeSelf);
+
+		// Count On Activate: each activation counts once and the lever switches itself off after it
+		for (int pull = 1; pull <= 3; pull++)
+		{
+			Assert.False(vault.activeSelf);
+			lever.SetActive(true);
+			Host.Frame(0.1f);
+			Assert.False(lever.activeSelf);
+		}
+		Assert.True(vault.activeSelf);
 	}
 
 	[Fact]
@@ -243,10 +264,11 @@ public class EventTests
 	}
 
 	[Fact]
-	public void AMathRelayWritesTheResultOfItsOperationIntoTheDestinationField()
+	public void AMathRelayWritesTheResultOfItsOperationIntoTheDestinationFieldOnEachActivation()
 	{
 		at_CounterTrigger counter = null;
-		at_MathRelay broken = null;
+		at_MathRelay broken = null, reload = null;
+		GameObject click = null, echoed = null;
 		Play.Scene(() =>
 		{
 			var clock = new GameObject("Clock").AddComponent<at_IntervalTrigger>();
@@ -261,10 +283,32 @@ public class EventTests
 			relay.propertyDestination = "targetCount";
 			broken = new GameObject("Broken").AddComponent<at_MathRelay>();
 			broken.scriptSource = clock;
+			var echo = new GameObject("Echo").AddComponent<at_MathRelay>();
+			echo.scriptSource = clock;
+			echo.propertySource = "interval";
+			echo.scriptDestination = counter;
+			echo.activateOnComplete = echoed = Play.Inactive("Echoed");
+			reload = Play.Inactive("Reload").AddComponent<at_MathRelay>();
+			reload.scriptSource = reload.scriptDestination = counter;
+			reload.propertySource = reload.propertyDestination = "targetCount";
+			reload.operationValue = 1f;
+			reload.resetOnComplete = true;
+			reload.activateOnComplete = click = Play.Inactive("Click");
 		});
 		Host.Frame(0.1f);
 		Assert.Equal(3, counter.targetCount);
 		Assert.Contains(Host.Log, l => l.Contains("Broken Property Source is invalid. Aborting."));
+		Assert.True(echoed.activeSelf);
+
+		// Reset On Complete: each activation adds one, activates the completion object and switches the relay off
+		for (int ammo = 4; ammo <= 6; ammo++)
+		{
+			click.SetActive(false);
+			reload.gameObject.SetActive(true);
+			Host.Frame(0.1f);
+			Assert.Equal(ammo, counter.targetCount);
+			Assert.True(click.activeSelf);
+		}
 	}
 
 	[Fact]

@@ -102,10 +102,10 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void HUDTriggersShowAStepAtTheHUDsDepthAndFadeItIn()
+	public void HUDTriggersShowAStepAtTheHUDsDepthFadeItInAndRepeatOnEachActivation()
 	{
 		at_HUDManager hud = null;
-		GameObject fade = null;
+		GameObject fade = null, hide = null;
 		var map = new Texture2D(200, 100);
 		Play.Scene(() =>
 		{
@@ -124,6 +124,12 @@ public class ScreenTests
 			fader.hudManager = hud.gameObject;
 			fader.hudItem = 1;
 			fader.hudFade = true;
+			fader.resetOnTrigger = true;
+			hide = Play.Inactive("Hide map");
+			var hider = hide.AddComponent<at_HUDTrigger>();
+			hider.hudManager = hud.gameObject;
+			hider.hudItem = -1;
+			hider.resetOnTrigger = true;
 		});
 		Host.Frame(0.1f);
 		Host.Frame(0.1f);
@@ -143,6 +149,17 @@ public class ScreenTests
 		hud.RequestHUDStep(2);
 		Host.Frame(0.1f);
 		Assert.Empty(Host.Drawn);
+		// Reset On Trigger: each activation asks once and switches the trigger off, so each one shows or hides the map again
+		for (int i = 0; i < 2; i++)
+		{
+			fade.SetActive(true);
+			Host.Frame(0.1f);
+			Assert.Single(Host.Drawn);
+			hide.SetActive(true);
+			Host.Frame(0.1f);
+			Assert.Empty(Host.Drawn);
+		}
+		Assert.Equal(2, Host.Log.Count(l => l.Contains("index -1 out of range")));
 	}
 
 	[Fact]
