@@ -249,13 +249,12 @@ public class at_AnimationSeries : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Schedules the start of a pass. currentStep is briefly 0 to read its loops, then set to -1 so
-	/// the next due tick moves to step 0.
+	/// Schedules the start of a pass. currentStep is set to -1 with no replays left, so the next
+	/// due tick moves to step 0.
 	/// </summary>
 	private void SetDelay(){
 		if (targetGO != null)targetAnimationComponent = targetGO.GetComponent<Animation>();
-		currentStep = 0;
-		currentPlay = animSeries[currentStep].loops;
+		currentPlay = 0;
 		float dt = Time.timeSinceLevelLoad - birthTime;
 		
 		// With a positive start delay, the idle clip plays during the wait. Otherwise step 0
@@ -266,7 +265,6 @@ public class at_AnimationSeries : MonoBehaviour {
 			if (defaultIdle != null) targetAnimationComponent.CrossFade(defaultIdle.name);
 
 		}else{//backwards-compatibility no start delay defined
-			currentPlay = 0;
 			nextAnimTime = dt;
 		}
 		

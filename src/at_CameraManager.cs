@@ -304,6 +304,8 @@ public class at_CameraManager : MonoBehaviour
 		
 		lastCamIndex = currentCamIndex;
 		currentCamIndex = CamIndex;
+		// The requested shot lasts its Cut Duration from this cut.
+		aggregateTime = Now();
 		
 		// If cameras have changed, we need to reinitialize.
 		InitializeCineCams();

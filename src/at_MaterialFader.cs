@@ -285,9 +285,6 @@ public class at_MaterialFader : MonoBehaviour
 						if (timeScalar == 1f)
 						{
 							timeScalar = 0;
-							// The reached colour becomes the start point of the next target, so
-							// the targets chain with no jump.
-							oldColor = workingColor;
 							// The serialized target colour is overwritten with the colour actually
 							// reached, which for single-channel fades keeps the untouched channels
 							// of the material.
@@ -326,6 +323,10 @@ public class at_MaterialFader : MonoBehaviour
 									else
 										mat = fadeObject.GetComponent<MeshRenderer>().materials[fadeTargets[currentTarget].materialSlot];
 								}
+
+								// Each target starts from its own slot's colour; on the same slot
+								// that is the colour just reached, so the targets chain with no jump.
+								oldColor = mat.color;
 							}
 						}
 					}

@@ -100,6 +100,7 @@ public class at_MoverSeries : MonoBehaviour
 		}
 		currentStep = 0 ;
 		currentProgress = 0f ;
+		lastProgress = 0f ;
 		// sequence must not be null here; an empty array only skips the setup.
 		if (sequence.Length > 0)
 		{

@@ -220,9 +220,9 @@ public class at_TypeBox : MonoBehaviour
                         }
                     }
                 }
-                // The sound plays only during normal typing and not for spaces. currentLetter is
-                // at least 1 here, because it was incremented above.
-                if (letterTypeSFX != null & skipValue == 0)
+                // The sound plays only during normal typing, not for spaces nor on the frame that
+                // finishes the text. currentLetter is at least 1 here, because it was incremented above.
+                if (letterTypeSFX != null & skipValue == 0 & !done)
                     if (cleanTextToDisplay.Substring(currentLetter - 1, 1) != " ")
                         audioSource.Play();
                 ResetLetterTimer();

@@ -38,7 +38,7 @@ public class MotionTests
 	[Fact]
 	public void AnAnimationSeriesPlaysEachStepOncePlusItsLoops()
 	{
-		Animation anim = null;
+		Animation anim = null, late = null;
 		Play.Scene(() =>
 		{
 			var hero = new GameObject("Hero");
@@ -50,8 +50,18 @@ public class MotionTests
 			var series = new GameObject("Series").AddComponent<at_AnimationSeries>();
 			series.targetGO = hero;
 			series.animSeries = new[] { new at_AnimationSeries.AnimStep { animClip = wave, loops = 1 }, new at_AnimationSeries.AnimStep { animClip = bow } };
+			// With a start delay, step 0 starts as the delay ends
+			var villain = new GameObject("Villain");
+			late = villain.AddComponent<Animation>();
+			late.AddClip(wave, "Wave");
+			var delayed = new GameObject("Delayed").AddComponent<at_AnimationSeries>();
+			delayed.targetGO = villain;
+			delayed.startDelay = 0.5f;
+			delayed.animSeries = new[] { new at_AnimationSeries.AnimStep { animClip = wave, loops = 3 } };
 		});
-		Host.Run(1.5f, 0.1f);
+		Host.Run(0.8f, 0.1f);
+		Assert.True(late.IsPlaying("Wave"));
+		Host.Run(0.7f, 0.1f);
 		Assert.True(anim.IsPlaying("Wave"));
 		Host.Run(1f, 0.1f);
 		Assert.True(anim.IsPlaying("Bow"));
@@ -105,11 +115,12 @@ public class MotionTests
 	public void AMoverSeriesMovesThroughEachTargetInTurn()
 	{
 		GameObject cart = null, done = null;
+		at_MoverSeries series = null;
 		Play.Scene(() =>
 		{
 			cart = new GameObject("Cart");
 			done = Play.Inactive("Done");
-			var series = cart.AddComponent<at_MoverSeries>();
+			series = cart.AddComponent<at_MoverSeries>();
 			series.sequence = new[]
 			{
 				new at_MoverSeries.SimpleMove { moveTarget = At("A", new Vector3(0f, 0f, 4f)), moveDuration = 1f },
@@ -122,6 +133,11 @@ public class MotionTests
 		Host.Run(1.6f, 0.1f);
 		Near(new Vector3(4f, 0f, 4f), cart.transform.position);
 		Assert.True(done.activeSelf);
+
+		// Enabled again, it replays from its first pose and lands on the first target again
+		series.enabled = true;
+		Host.Run(1.2f, 0.1f);
+		Near(new Vector3(0f, 0f, 4f), cart.transform.position);
 	}
 
 	[Fact]

@@ -48,9 +48,12 @@ public class RenderTests
 		Assert.False(close.gameObject.activeSelf);
 		Assert.True(done.activeSelf);
 
+		Host.Run(0.5f, 0.1f);
 		cine.RequestCineCut(1);
 		Assert.True(close.gameObject.activeSelf);
 		Assert.False(main.gameObject.activeSelf);
+		Host.Run(0.5f, 0.1f);
+		Assert.True(close.gameObject.activeSelf);
 		cine.RequestCineCut(-1);
 		Assert.True(main.gameObject.activeSelf);
 		Assert.False(close.gameObject.activeSelf);
@@ -173,6 +176,7 @@ public class RenderTests
 			{
 				new at_MaterialFader.FadeDetail { materialSlot = 1, fadeColor = Color.red, fadeDuration = 1f },
 				new at_MaterialFader.FadeDetail { materialSlot = 1, fadeChannel = at_MaterialFader.FadeChannel.Alpha, fadeColor = Color.clear, fadeDuration = 1f },
+				new at_MaterialFader.FadeDetail { fadeChannel = at_MaterialFader.FadeChannel.GreenOnly, fadeColor = new Color(0f, 0.5f, 0f), fadeDelay = 0.5f, fadeDuration = 1f },
 			};
 		});
 		Host.Run(0.6f, 0.1f);
@@ -182,6 +186,9 @@ public class RenderTests
 		Host.Run(1.2f, 0.1f);
 		Assert.Equal(new Color(1f, 0f, 0f, 0f), crate.materials[1].color);
 		Assert.Equal(Color.white, crate.materials[0].color);
+		// A target on another slot starts from that slot's own colour
+		Host.Run(0.6f, 0.1f);
+		Assert.InRange(crate.materials[0].color.g, 0.6f, 0.95f);
 	}
 
 	[Fact]

@@ -191,6 +191,7 @@ public class ScreenTests
 		Host.Run(0.2f, 0.1f);
 		Assert.Equal("<b>Hi</b> there", Assert.Single(Host.Drawn).text);
 		Assert.True(next.activeSelf);
+		Assert.False(box.GetComponent<AudioSource>().isPlaying);
 	}
 
 	[Fact]
