@@ -179,7 +179,8 @@ public class at_CameraManager : MonoBehaviour
 			if (useMicrophone)
 				SetAudioListener(managedCamera, false);
 			
-			cameraCutsValid = true;
+			// An empty sequence has no shot to cut to.
+			cameraCutsValid = cineCuts.Length > 0;
 		}
 
         // A negative duration is clamped to zero, which makes that shot last until RequestCineCut
@@ -199,7 +200,7 @@ public class at_CameraManager : MonoBehaviour
 		// missing camera aborts the whole sequence.
 		if (!cameraCutsValid)
 		{
-			if (logging)	Debug.LogError("--- CameraManager [Start] : " + gameObject.name + " Cine Cut sequence has at least one missing Cut To Cam. Aborting.");
+			if (logging)	Debug.LogError("--- CameraManager [Start] : " + gameObject.name + " Cine Cut sequence is empty or has at least one missing Cut To Cam. Aborting.");
 			enabled = false;
 		}
 		
@@ -369,7 +370,7 @@ public class at_CameraManager : MonoBehaviour
 		if (CutCamIndex == -1)
 		{
 			// Old camera
-			if (currentCamIndex > -1 && cineCuts[currentCamIndex].cutToCam != null)
+			if (currentCamIndex > -1 && currentCamIndex < cineCuts.Length && cineCuts[currentCamIndex].cutToCam != null)
 			{
 				cineCuts[currentCamIndex].cutToCam.gameObject.SetActive(false);
 				if (!useMicrophone)

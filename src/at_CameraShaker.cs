@@ -166,7 +166,9 @@ public class at_CameraShaker : MonoBehaviour
 	void OnDisable()
 	{
 		// Disabling mid-shake removes or restores the offset, so the camera is not left displaced.
-		FinishShake();
+		// With no camera found there is nothing to restore.
+		if (targetCamera != null)
+			FinishShake();
 	}
 	
 	/// <summary>
@@ -336,17 +338,17 @@ public class at_CameraShaker : MonoBehaviour
 		float alowDT = shakeAttack * 0.5f;
 		float ahiDT  = 0.5f + shakeFalloff * 0.5f;
 		
-		// The envelope peaks at sin(PI/2). With shakeFalloff 1, ahiDT is 1 and interp rises from 0
-		// to 1 at the midpoint and back to 0 at the end. With shakeFalloff 0, ahiDT is 0.5 and
-		// interp only reaches 1 at the very end. shakeAttack cancels out of this expression.
-		float interp = Mathf.Sin( now01 * (ahiDT-alowDT+alowDT) * Mathf.PI );
+		// The envelope runs the sine from alowDT to ahiDT times PI and peaks at sin(PI/2). With
+		// shakeAttack 0 and shakeFalloff 1, interp rises from 0 to 1 at the midpoint and back to 0
+		// at the end. With shakeAttack 1 it starts at 1; with shakeFalloff 0 it ends at 1.
+		float interp = Mathf.Sin( (now01 * (ahiDT-alowDT) + alowDT) * Mathf.PI );
 		
-		// Scaling by shakeDuration makes the sine count cycles over the whole shake. With
-		// frequency 2 and duration 1, the sine argument runs 0..2 times PI, which is one full
+		// Scaling by twice shakeDuration makes the sine count cycles over the whole shake. With
+		// frequency 1 and duration 1, the sine argument runs 0..2 times PI, which is one full
 		// period. The variance is re-rolled every frame, so the phase can jump between frames.
-		shakeFrequencyOffset.x = shakeDuration * (shakeFrequency + frequencyVariance * (Random.value*2-1));
-		shakeFrequencyOffset.y = shakeDuration * (shakeFrequency + frequencyVariance * (Random.value*2-1));
-		shakeFrequencyOffset.z = shakeDuration * (shakeFrequency + frequencyVariance * (Random.value*2-1));
+		shakeFrequencyOffset.x = 2 * shakeDuration * (shakeFrequency + frequencyVariance * (Random.value*2-1));
+		shakeFrequencyOffset.y = 2 * shakeDuration * (shakeFrequency + frequencyVariance * (Random.value*2-1));
+		shakeFrequencyOffset.z = 2 * shakeDuration * (shakeFrequency + frequencyVariance * (Random.value*2-1));
 		
 		// Movement randomness and inverse Normal
 		camShakePos     = Vector3.zero;

@@ -83,11 +83,14 @@ public class at_LightFader : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Every enable restarts from the first event with a fresh clock.
+	/// Every enable restarts from the first event with a fresh clock, fading from the first light's
+	/// present intensity.
 	/// </summary>
 	private void OnEnable(){
 		ResetBirthTime();
 		currentEvent = 0;
+		Light l = fadeEvents.Length > 0 && fadeEvents[0].lightObjects.Length > 0 && fadeEvents[0].lightObjects[0] != null ? fadeEvents[0].lightObjects[0].GetComponent<Light>() : null;
+		if (l != null) fadeEvents[0].savedIntensity = l.intensity;
 	}
 	
 	private void Start(){

@@ -62,9 +62,13 @@ public class at_MaterialFader : MonoBehaviour
 		if (fadeTargets.Length > 1)
 			nextTargetTime = fadeTargets[currentTarget].fadeDelay;
 
-		// On the first enable mat is still null; Start captures the starting colour instead.
+		// On the first enable mat is still null; Start captures the starting colour instead. A
+		// replay starts again on the first target's slot.
 		if (mat != null)
+		{
+			mat = mats[fadeTargets[currentTarget].materialSlot < mats.Length ? fadeTargets[currentTarget].materialSlot : 0];
 			oldColor = mat.color;
+		}
 	}
 
 	void Start()
@@ -92,7 +96,7 @@ public class at_MaterialFader : MonoBehaviour
 		else
 			mats = mr.materials;
 
-		if (mats != null)
+		if (mats != null && fadeTargets.Length > 0)
 		{
 			// Only the first target's slot is resolved here; later targets resolve their own slot
 			// as they start in Update.

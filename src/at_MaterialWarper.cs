@@ -65,9 +65,9 @@ public class at_MaterialWarper : MonoBehaviour
 	{
 		float workingTime = Time.timeSinceLevelLoad;
 		// Normalised position within the cycle, 0 up to 1, e.g. time 7 with a cycle of 5 gives
-		// 0.4. A cycle of zero gives NaN.
-		float tileCurveLoop = (workingTime % warpTilingCycle) / warpTilingCycle;
-		float offsetCurveLoop = (workingTime % warpOffsetCycle) / warpOffsetCycle;
+		// 0.4. A cycle of zero holds the curve at its start.
+		float tileCurveLoop = warpTilingCycle > 0 ? (workingTime % warpTilingCycle) / warpTilingCycle : 0f;
+		float offsetCurveLoop = warpOffsetCycle > 0 ? (workingTime % warpOffsetCycle) / warpOffsetCycle : 0f;
 		Vector2 newTile = baseTile;
 		Vector2 newOffset = baseOffset;
 

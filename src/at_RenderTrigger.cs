@@ -147,8 +147,9 @@ public class at_RenderTrigger : MonoBehaviour {
 		}
 		if(changeFog){
 			Color lerpedColor = Color.Lerp(oldFog.fogColor, fog.fogColor, progress);
-			// Fog is forced on even if it was off, blending from the captured values.
+			// Fog is forced on even if it was off, in the target mode, blending from the captured values.
 			RenderSettings.fog = true;
+			RenderSettings.fogMode = fog.fogMode;
 			RenderSettings.fogColor = lerpedColor;
 			RenderSettings.fogStartDistance = Mathf.Lerp(oldFog.fogNearLinear, fog.fogNearLinear, progress);
 			RenderSettings.fogEndDistance = Mathf.Lerp(oldFog.fogFarLinear, fog.fogFarLinear, progress);

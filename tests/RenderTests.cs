@@ -76,6 +76,22 @@ public class RenderTests
 		Assert.NotEqual(new Vector3(1f, 2f, 3f), cam.transform.position);
 		Host.Run(0.7f, 0.1f);
 		Assert.Equal(new Vector3(1f, 2f, 3f), cam.transform.position);
+
+		// A full attack starts the shake at its strongest, above its strength halfway through
+		Play.Scene(() =>
+		{
+			cam = NewCamera("Main Camera", "MainCamera");
+			var shaker = new GameObject("Blast").AddComponent<at_CameraShaker>();
+			shaker.shakeDelay = 0f;
+			shaker.shakeDuration = 2f;
+			shaker.shakeAttack = 1f;
+			shaker.shakeCamPos = new Vector3(1f, 0f, 0f);
+			shaker.posVariance = shaker.rotVariance = shaker.frequencyVariance = 0f;
+		});
+		Host.Run(0.2f, 0.1f);
+		float early = Mathf.Abs(cam.transform.position.x);
+		Host.Run(0.8f, 0.1f);
+		Assert.True(early > Mathf.Abs(cam.transform.position.x));
 	}
 
 	[Fact]
@@ -134,6 +150,15 @@ public class RenderTests
 		Assert.Equal(Color.black, RenderSettings.ambientLight);
 		Assert.Equal(50f, RenderSettings.fogEndDistance);
 
+		// A change with no duration still sets the fog mode
+		Play.Scene(() =>
+		{
+			RenderSettings.fogMode = FogMode.Exponential;
+			new GameObject("Snap").AddComponent<at_RenderTrigger>().changeFog = true;
+		});
+		Host.Run(0.2f, 0.1f);
+		Assert.Equal(FogMode.Linear, RenderSettings.fogMode);
+
 		string dir = System.AppContext.BaseDirectory;
 		while (!File.Exists(Path.Combine(dir, "Components.slnx"))) dir = Path.GetDirectoryName(dir);
 		string shader = File.ReadAllText(Path.Combine(dir, "src", "at_BlendSkybox.shader"));
@@ -172,6 +197,7 @@ public class RenderTests
 		{
 			crate = Mesh("Crate", Lit(Color.white), Lit(Color.white));
 			var fader = crate.gameObject.AddComponent<at_MaterialFader>();
+			fader.resetOnComplete = true;
 			fader.fadeTargets = new[]
 			{
 				new at_MaterialFader.FadeDetail { materialSlot = 1, fadeColor = Color.red, fadeDuration = 1f },
@@ -189,6 +215,14 @@ public class RenderTests
 		// A target on another slot starts from that slot's own colour
 		Host.Run(0.6f, 0.1f);
 		Assert.InRange(crate.materials[0].color.g, 0.6f, 0.95f);
+
+		// Reactivated after completing, it replays from the first target on that target's slot
+		Host.Run(1f, 0.1f);
+		Assert.False(crate.gameObject.activeSelf);
+		crate.gameObject.SetActive(true);
+		Host.Run(0.5f, 0.1f);
+		Assert.Equal(new Color(1f, 0.5f, 1f), crate.materials[0].color);
+		Assert.InRange(crate.materials[1].color.a, 0.1f, 0.9f);
 	}
 
 	[Fact]
@@ -209,9 +243,11 @@ public class RenderTests
 	[Fact]
 	public void AMaterialWarperAnimatesTilingAndOffsetAlongItsCurves()
 	{
-		MeshRenderer water = null;
+		MeshRenderer water = null, still = null;
 		Play.Scene(() =>
 		{
+			still = Mesh("Still", Lit(Color.white));
+			still.gameObject.AddComponent<at_MaterialWarper>().warpTileX = new AnimationCurve(new Keyframe(0f, 2f), new Keyframe(1f, 3f));
 			water = Mesh("Water", Lit(Color.white));
 			var warper = water.gameObject.AddComponent<at_MaterialWarper>();
 			warper.warpTileX = warper.warpTileY = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 3f));
@@ -223,6 +259,9 @@ public class RenderTests
 		Host.Run(1f, 0.1f);
 		Assert.Equal(new Vector2(2f, 2f), water.material.GetTextureScale("_MainTex"));
 		Assert.Equal(0.25f, water.material.GetTextureOffset("_MainTex").x, 3);
+		// With no cycle set the curves hold their start values
+		Assert.Equal(new Vector2(2f, 0f), still.material.GetTextureScale("_MainTex"));
+		Assert.Equal(new Vector2(0f, 0f), still.material.GetTextureOffset("_MainTex"));
 	}
 
 	[Fact]
