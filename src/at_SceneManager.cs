@@ -127,13 +127,13 @@ public class at_SceneManager : MonoBehaviour {
 			
 			// Check number of text options in menu versus textState array
 			int verify = menu.text.Length - textState.Count;			// Check to see how many more indices we need
-			// Only grows the cache; if textState is longer than menu.text, verify is negative and
-			// nothing is added, and the loop below indexes past menu.text.
+			// Grows the cache to the menu's text fields, or drops the entries past them.
 			if (textState.Count != menu.text.Length) {
 				// Add some indices
 				for (int i = 0; i < verify; i++) {
 					textState.Add ("");
 				}
+				if (verify < 0) textState.RemoveRange (menu.text.Length, -verify);
 			}
 			
 			// Repopulate text state array
@@ -267,15 +267,15 @@ public class at_SceneManager : MonoBehaviour {
 		int captionID = FindConfig (OptionMap.Captions);
 		
 		// Update text states
-		for (int i = 0; i < textState.Count; i++) {
+		for (int i = 0; i < textState.Count && i < menu.text.Length; i++) {
 			textState[i] = menu.text[i].modifiedText;
 		}
 
 		// Check all controls
 		for (int i = 0; i < controls.Count; i++) {
-			// FindControl returns -1 when the button is gone, and that index is used directly
-			// below.
+			// FindControl returns -1 when the button is gone, and that control is ignored.
 			int controlIndex = FindControl (i);
+			if (controlIndex == -1) continue;
 			
 			// See if states are different
 			if (controls[i].buttonPressed != menu.buttons[controlIndex].buttonPressed) {

@@ -95,6 +95,12 @@ public class SceneTests
 		AudioSource late = TaggedSound("Late voice", at_SFXObject.SoundType.Voice);
 		Host.Frame(0.1f);
 		Assert.True(late.mute);
+
+		// A text cache longer than the menu's text fields and a control with no button are passed over
+		StartInMenu(manager => manager.textState.AddRange(new[] { "Old name", "Old city" }));
+		Object.FindObjectOfType<at_SceneManager>().controls.Insert(0, new at_SceneManager.ButtonHandle { buttonLabel = "Gone" });
+		ClickButton("SFX");
+		Assert.True(Muted("SFX"));
 	}
 
 	[Fact]
