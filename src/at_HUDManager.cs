@@ -129,6 +129,8 @@ public class at_HUDManager : MonoBehaviour
 		// The index is stored even when out of range; drawing checks the range each frame, so -1
 		// or any bad index simply hides the texture.
 		currentHUD = idx;
+		// A step shown without a fade is drawn untinted, even after a finished reverse fade.
+		if (!fading) reverseFade = false;
 	}
 	
 	// Set fade variables

@@ -276,7 +276,8 @@ public class at_TypeBox : MonoBehaviour
                     while (a < result.Length && result.Substring(a, 1) != ">")
                     {
                         a++;
-                        htmls[i].code = result.Substring(htmls[i].start, a - (htmls[i].start - 1));
+                        if (a < result.Length)
+                            htmls[i].code = result.Substring(htmls[i].start, a - (htmls[i].start - 1));
                     }
                     if (a < result.Length)
                     {

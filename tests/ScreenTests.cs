@@ -160,6 +160,14 @@ public class ScreenTests
 			Assert.Empty(Host.Drawn);
 		}
 		Assert.Equal(2, Host.Log.Count(l => l.Contains("index -1 out of range")));
+
+		// After a reverse fade has hidden it, a step shown without a fade is drawn untinted
+		hud.RequestHUDFade(1, true);
+		Host.Run(1.2f, 0.1f);
+		Assert.Equal(0f, Assert.Single(Host.Drawn).color.a);
+		hud.RequestHUDStep(1);
+		Host.Frame(0.1f);
+		Assert.Equal(Color.white, Assert.Single(Host.Drawn).color);
 	}
 
 	[Fact]
@@ -195,19 +203,19 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void ATypeBoxTypesATextWithAnUnclosedTagAndWarnsOfIt()
+	public void ATypeBoxTypesATextWithAnUnclosedTagOrALoneLessThanSignAndWarnsOfTheTag()
 	{
 		at_TypeBox box = null;
 		Play.Scene(() =>
 		{
 			box = new GameObject("Box").AddComponent<at_TypeBox>();
-			box.textToDisplay = "Press <Enter>";
+			box.textToDisplay = "Press <Enter> if 1 < 2";
 			box.displayDelay = 0f;
 			box.letterTypeInterval = 0.05f;
 			box.typeIntervalVariance = 0f;
 		});
 		Host.Run(1.5f, 0.01f);
-		Assert.Equal("Press <Enter>", Assert.Single(Host.Drawn).text);
+		Assert.Equal("Press <Enter> if 1 < 2", Assert.Single(Host.Drawn).text);
 		Assert.Contains("Warning: TypeBox [InitializeTextToDisplay] : Matching html end code for '<Enter>' not found. Will ignore html code strip.", Host.Log);
 	}
 
