@@ -39,9 +39,9 @@ public class at_AudioSeries : MonoBehaviour
 		{
 			currentStep = 0;
 			currentlyRunning = true;
-			// Restarting a series replays from the first step; this indexes audioSteps[0], so an
-			// empty step list throws here before Start can disable the component.
-			nextAudioTime = audioSteps[currentStep].timePadding;
+			// Restarting a series replays from the first step; an empty step list is left for
+			// Start to report.
+			if (audioSteps.Count > 0) nextAudioTime = audioSteps[currentStep].timePadding;
 			// The step delay is measured from this moment, so the first clip waits timePadding
 			// seconds after re-activation.
 			ResetBirthTime();
@@ -202,9 +202,9 @@ public class at_AudioSeries : MonoBehaviour
 				{
 					audioSteps[currentStep].audioSequence[currentAudio].SetActive(false);
 					currentPlaying = false;
-					// With currentAudio still below Count, the first condition is always true
-					// here, so the current step's padding is the one always used.
-					if (currentAudio < audioSteps[currentStep].audioSequence.Count || currentStep+1 > audioSteps.Count) nextAudioTime = now + audioSteps[currentStep].timePadding;
+					// After the last clip of a step the next step's padding is used, if there is
+					// a next step.
+					if (currentAudio + 1 < audioSteps[currentStep].audioSequence.Count || currentStep+1 >= audioSteps.Count) nextAudioTime = now + audioSteps[currentStep].timePadding;
 					else nextAudioTime = now + audioSteps[currentStep+1].timePadding;
 					// Advancing past the last index makes the next Update move to the next step.
 					currentAudio ++;
@@ -218,7 +218,7 @@ public class at_AudioSeries : MonoBehaviour
 	{
 		// Guards every index so that a finished step, an empty sequence or a missing parent leaves
 		// positions unchanged.
-		if (audioSteps.Count > 0 && audioSteps[currentStep].audioParent != null && currentAudio < audioSteps[currentStep].audioSequence.Count && audioSteps[currentStep].audioSequence[currentAudio] != null)
+		if (currentStep < audioSteps.Count && audioSteps[currentStep].audioParent != null && currentAudio < audioSteps[currentStep].audioSequence.Count && audioSteps[currentStep].audioSequence[currentAudio] != null)
 		{
 			audioSteps[currentStep].audioSequence[currentAudio].transform.position = audioSteps[currentStep].audioParent.transform.position;
 			audioSteps[currentStep].audioSequence[currentAudio].transform.parent = audioSteps[currentStep].audioParent.transform;

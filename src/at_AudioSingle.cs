@@ -55,6 +55,7 @@ public class at_AudioSingle : MonoBehaviour
 		{
 			ResetBirthTime();
 			nextLoopTime = startDelay;
+			hasPlayed = false;
 		}
 		if (thisAudio != null) 
 		{

@@ -235,9 +235,8 @@ public class at_CaptionsManager : MonoBehaviour
 				}
 				else if (captions.Length > 0 && currentCaption < captions.Length && currentCaption > -1)
 				{
-					// Only an empty speaker skips the prefix; a null speaker is not equal to ""
-					// and still gets "Speaker: " added.
-					if (captions[currentCaption].captionSpeaker != "")
+					// An empty or missing speaker skips the "Speaker: " prefix.
+					if (!string.IsNullOrEmpty(captions[currentCaption].captionSpeaker))
 					{
 						captionString = captions[currentCaption].captionSpeaker + ": " + captions[currentCaption].captionText;
 					}

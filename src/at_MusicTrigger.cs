@@ -76,7 +76,7 @@ public class at_MusicTrigger : MonoBehaviour
 	void OnTrigger()
 	{
 		// Send a mix clip to the Music Manager
-		if (musicManager == null && logging) Debug.LogWarning("--- MusicTrigger [OnTrigger] : " + this.gameObject.name + " music manager not found. Will ignore.");
+		if (musicManager == null) { if (logging) Debug.LogWarning("--- MusicTrigger [OnTrigger] : " + this.gameObject.name + " music manager not found. Will ignore."); }
 		else
 		{
 			// A null clip fades the current music out instead of mixing.

@@ -50,8 +50,11 @@ public class AudioTests
 		Host.Run(0.5f, 0.1f);
 		Assert.True(first.GetComponent<AudioSource>().isPlaying);
 		Assert.False(second.activeSelf);
-		Host.Run(1.5f, 0.1f);
+		// The next step's padding comes between its first clip and the clip before
+		Host.Run(0.9f, 0.1f);
 		Assert.False(first.activeSelf);
+		Assert.False(second.activeSelf);
+		Host.Run(0.6f, 0.1f);
 		Assert.True(door.activeSelf);
 		Assert.True(second.GetComponent<AudioSource>().isPlaying);
 		Assert.False(done.activeSelf);
@@ -110,6 +113,13 @@ public class AudioTests
 		Assert.True(horn.isPlaying);
 		Host.Run(0.4f, 0.1f);
 		Assert.False(horn.gameObject.activeSelf);
+
+		// Reactivated with no start delay and no play on awake, it plays again
+		horn.GetComponent<at_AudioSingle>().startDelay = 0f;
+		horn.playOnAwake = false;
+		horn.gameObject.SetActive(true);
+		Host.Run(0.2f, 0.1f);
+		Assert.True(horn.isPlaying);
 	}
 
 	[Fact]
