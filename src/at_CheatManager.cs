@@ -185,8 +185,8 @@ string thisKey = "";
 
 	//If nothing detected reset heldString.
 	if (!noneDetected){
-		//If the heldString is longer than one, keep only its last character.
-		if (heldString.Length > 1) heldString = heldString.Substring(heldString.Length-1, 1);
+		//If the heldString is longer than one, start again from the pressed key.
+		if (heldString.Length > 1) heldString = thisKey;
 	
 		//Otherwise, just call with the pressed key.
 		else if (heldString.Length > 0) heldString = thisKey;

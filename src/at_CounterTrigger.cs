@@ -138,6 +138,8 @@ void OnTriggerEnter(Collider c){
 		
 	//Do nothing if a valid collider is configured and it is not the one that entered.
 	if (gameObject.GetComponent<Collider>() != null && validCollider != null && colliderTrigger != null && colliderTrigger != c) return;
+	//With no Valid Collider, only a capsule collider or character controller counts.
+	if (validCollider == null && c.GetType() != typeof(CapsuleCollider) && c.GetType() != typeof(CharacterController)) return;
 
 	// Counting uses equality, so the object is activated only once, on the exact hit that reaches
 	// the target; later hits keep counting without effect.

@@ -180,8 +180,8 @@ public class at_EventSingle : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		// Leave early if this component is disabled or configured for 2D
-		if (this.enabled == false || configureFor2D == true)
+		// Leave early if this component is disabled, relays on activation or is configured for 2D
+		if (this.enabled == false || relayOnActivate == true || configureFor2D == true)
 			return;
 		
 		// Determine whether we have a specific object to attend or if we are interested in capsule colliders or character controllers
@@ -202,8 +202,8 @@ public class at_EventSingle : MonoBehaviour
 
 	void OnTriggerEnter2D(Collider2D other)
 	{
-		// Leave early if this component is disabled or not configured for 2D
-		if (this.enabled == false || configureFor2D == false)
+		// Leave early if this component is disabled, relays on activation or is not configured for 2D
+		if (this.enabled == false || relayOnActivate == true || configureFor2D == false)
 			return;
 		
 		// Determine whether we have a specific object to attend

@@ -136,11 +136,9 @@ public class at_MathRelay : MonoBehaviour
 				DoMath ();
 				}
 
-			// if the activate on complete value is set
-			if (activateOnComplete != null)
+			// if the setup is valid and the activate on complete value is set
+			if (validSetup && activateOnComplete != null)
 					{
-					// This still runs when validation failed, so the completion object activates
-					// even though no math happened.
 					activateOnComplete.SetActive (true);
 					}
 

@@ -237,8 +237,7 @@ public class at_RandomTrigger : MonoBehaviour
 			{
 			// locally store used variables
 			int entry = 0;
-			// Round(value * (n-1)) gives the two end indices half the weight of the middle ones;
-			// with n = 3, 0 and 2 each have 1/4 and 1 has 1/2.
+			// A random index into what is left of the pool, each equally likely.
 			int pick = 0;
 			// Holds the just-drawn last pick while it is swapped back into the pool.
 			int temp;
@@ -259,7 +258,7 @@ public class at_RandomTrigger : MonoBehaviour
 					while (tempArray.Count > 0)
 							{
 							// randomly pick an index and store it
-							pick = Mathf.RoundToInt (Random.value * (tempArray.Count - 1));
+							pick = Random.Range (0, tempArray.Count);
 							// In exhaustive mode, tempArray is fully drained by this loop, so it
 							// starts empty on each refill.
 							entry = tempArray [pick];
@@ -271,7 +270,7 @@ public class at_RandomTrigger : MonoBehaviour
 							if (sortArray.Count == 0 && entry == lastPick)
 									{
 									// get another random option to swap
-									lastEntry = Mathf.RoundToInt (Random.value * (tempArray.Count - 1));
+									lastEntry = Random.Range (0, tempArray.Count);
 
 									// store the current pick
 									temp = entry;
@@ -298,7 +297,7 @@ public class at_RandomTrigger : MonoBehaviour
 					while (entry == lastPick)
 							{
 							// pick a random one and store it
-							entry = Mathf.RoundToInt (Random.value * (targetArray.Length - 1));
+							entry = Random.Range (0, targetArray.Length);
 							}
 
 					// add our only entry into the sort array
@@ -308,7 +307,7 @@ public class at_RandomTrigger : MonoBehaviour
 			else
 					{
 					// pick a random one and store it
-					entry = Mathf.RoundToInt (Random.value * (targetArray.Length - 1));
+					entry = Random.Range (0, targetArray.Length);
 
 					// add our only entry into the sort array
 					sortArray.Add (entry);

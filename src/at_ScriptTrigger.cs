@@ -255,7 +255,7 @@ public class at_ScriptTrigger : MonoBehaviour {
 	{
 		// Unity still delivers trigger messages to disabled components, so the enabled check keeps
 		// a failed setup or a finished trigger from firing.
-		if(!enabled || configureFor2D) return;
+		if(!enabled || relayOnActivate || configureFor2D) return;
 		
 		if(validCollider != null)
 		{
@@ -273,7 +273,7 @@ public class at_ScriptTrigger : MonoBehaviour {
 	// Detect collision events
 	void OnTriggerEnter2D(Collider2D other)
 	{
-		if(!enabled || !configureFor2D) return;
+		if(!enabled || relayOnActivate || !configureFor2D) return;
 		
 		if(validCollider != null)
 		{

@@ -77,10 +77,9 @@ public class at_ToolSetup : MonoBehaviour {
 				// stringInput.GetType() throws if stringInput is null.
 				case PropType.String: if(tool.GetType().GetField(propertyName).FieldType != stringInput.GetType()) ok = false; break;
 				case PropType.GameObject: if(tool.GetType().GetField(propertyName).FieldType != typeof(GameObject)) ok = false; break;
-				// This compares with the runtime type of the Script Input, so the field must be
-				// declared as exactly that type; a field of a base type such as MonoBehaviour
-				// fails. A null Script Input throws here.
-				case PropType.Script: if(tool.GetType().GetField(propertyName).FieldType != scriptInput.GetType()) ok = false; break;
+				// The field must take the runtime type of the Script Input, so a field of a base
+				// type such as MonoBehaviour also fits. A missing Script Input fails.
+				case PropType.Script: if(scriptInput == null || !tool.GetType().GetField(propertyName).FieldType.IsAssignableFrom(scriptInput.GetType())) ok = false; break;
 				}
 				if(!ok)
 				{
@@ -96,7 +95,7 @@ public class at_ToolSetup : MonoBehaviour {
 			{
 				if(logging) Debug.LogWarning("--- ToolSetup [Start] : " +gameObject.name+ " is set to Find Input By Name, but Property Type is not set to Game Object or Script. Will ignore.");
 			}
-			if(inputName == "")
+			else if(inputName == "")
 			{
 				if(logging) Debug.LogError("--- ToolSetup [Start] : " +gameObject.name+ " is set to Find Input By Name, but Input Name is empty. Aborting.");
 				enabled = false;
@@ -117,11 +116,13 @@ public class at_ToolSetup : MonoBehaviour {
 			if(inputName != "")
 			{
 				// GameObject.Find returns only active objects, and the first match if names
-				// repeat; a miss leaves the input null, which is then passed on.
+				// repeat; a miss leaves the input null, which is then passed on. A script is the
+				// object's first one of the type the property takes.
 				GameObject newInput = GameObject.Find(inputName);
+				System.Reflection.FieldInfo field = tool != null ? tool.GetType().GetField(propertyName) : null;
 				
 				if(propertyType == PropType.GameObject) gameObjectInput = newInput;
-				else if(propertyType == PropType.Script) scriptInput = newInput != null ? newInput.GetComponent<MonoBehaviour>() : null;
+				else if(propertyType == PropType.Script) scriptInput = newInput != null ? newInput.GetComponent(field != null && typeof(MonoBehaviour).IsAssignableFrom(field.FieldType) ? field.FieldType : typeof(MonoBehaviour)) as MonoBehaviour : null;
 			}
 		}
 	}

@@ -59,18 +59,31 @@ public class EventTests
 	[Fact]
 	public void AnEventSingleFiresOnACharacterEnteringItsVolume()
 	{
-		GameObject door = null, volume = null;
+		GameObject door = null, volume = null, gate = null, timed = null;
 		Play.Scene(() =>
 		{
 			door = new GameObject("Door");
 			volume = Play.Volume("Doorway");
 			volume.AddComponent<at_EventSingle>().eventManager = Events(door, Play.Inactive("Lamp")).gameObject;
+			gate = new GameObject("Gate");
+			timed = Play.Volume("Timed");
+			var single = timed.AddComponent<at_EventSingle>();
+			single.eventManager = Events(gate, Play.Inactive("Flag")).gameObject;
+			single.relayOnActivate = true;
+			single.relayDelay = 1f;
 		});
 		Host.Frame(0.1f);
 		Host.SendTrigger(volume, "OnTriggerEnter", new GameObject("Crate").AddComponent<Collider>());
 		Assert.True(door.activeSelf);
-		Host.SendTrigger(volume, "OnTriggerEnter", new GameObject("Player").AddComponent<CharacterController>());
+		var player = new GameObject("Player").AddComponent<CharacterController>();
+		Host.SendTrigger(volume, "OnTriggerEnter", player);
 		Assert.False(door.activeSelf);
+
+		// Relaying on activation, it waits out its delay whoever enters its volume
+		Host.SendTrigger(timed, "OnTriggerEnter", player);
+		Assert.True(gate.activeSelf);
+		Host.Run(1f, 0.1f);
+		Assert.False(gate.activeSelf);
 	}
 
 	[Fact]
@@ -104,7 +117,7 @@ public class EventTests
 	[Fact]
 	public void ACounterTriggerActivatesItsTargetWhenItsValidColliderHasEnteredOrItHasBeenActivatedEnoughTimes()
 	{
-		GameObject exit = null, volume = null, player = null, vault = null, lever = null;
+		GameObject exit = null, volume = null, player = null, vault = null, lever = null, hatch = null, hatchway = null;
 		at_CounterTrigger lone = null, blind = null;
 		Play.Scene(() =>
 		{
@@ -125,6 +138,8 @@ public class EventTests
 			counter.activateOnComplete = exit;
 			counter.validCollider = player;
 			lone = new GameObject("Lone").AddComponent<at_CounterTrigger>();
+			hatchway = Play.Volume("Hatchway");
+			hatchway.AddComponent<at_CounterTrigger>().activateOnComplete = hatch = Play.Inactive("Hatch");
 		});
 		Host.Frame(0.1f);
 		Assert.False(lone.enabled);
@@ -136,6 +151,12 @@ public class EventTests
 		Assert.False(exit.activeSelf);
 		Host.SendTrigger(volume, "OnTriggerEnter", player.GetComponent<Collider>());
 		Assert.True(exit.activeSelf);
+
+		// With no Valid Collider only a character counts
+		Host.SendTrigger(hatchway, "OnTriggerEnter", crate);
+		Assert.False(hatch.activeSelf);
+		Host.SendTrigger(hatchway, "OnTriggerEnter", player.GetComponent<Collider>());
+		Assert.True(hatch.activeSelf);
 
 		// Count On Activate: each activation counts once and the lever switches itself off after it
 		for (int pull = 1; pull <= 3; pull++)
@@ -238,20 +259,24 @@ public class EventTests
 	}
 
 	[Fact]
-	public void ANoRepeatRandomTriggerNeverPicksTheSameTargetTwiceInARow()
+	public void ANoRepeatRandomTriggerNeverPicksTheSameTargetTwiceInARowAndARepeatingOnePicksEachAsOften()
 	{
 		GameObject[] targets = null;
 		GameObject picker = null;
-		Play.Scene(() =>
+		void Picker(at_RandomTrigger.RandMode mode, params string[] names)
 		{
-			targets = new[] { Play.Inactive("A"), Play.Inactive("B") };
-			picker = new GameObject("Picker");
-			var random = picker.AddComponent<at_RandomTrigger>();
-			random.selectionMode = at_RandomTrigger.RandMode.RandomNoRepeat;
-			random.targetArray = targets;
-			random.deactivateUnselected = true;
-			random.resetOnTrigger = true;
-		});
+			Play.Scene(() =>
+			{
+				targets = names.Select(Play.Inactive).ToArray();
+				picker = new GameObject("Picker");
+				var random = picker.AddComponent<at_RandomTrigger>();
+				random.selectionMode = mode;
+				random.targetArray = targets;
+				random.deactivateUnselected = true;
+				random.resetOnTrigger = true;
+			});
+		}
+		Picker(at_RandomTrigger.RandMode.RandomNoRepeat, "A", "B");
 		GameObject last = null;
 		for (int i = 0; i < 10; i++)
 		{
@@ -261,6 +286,17 @@ public class EventTests
 			Assert.NotSame(last, pick);
 			last = pick;
 		}
+
+		// Random Repeat: the middle one of three targets is picked about a third of the time
+		Picker(at_RandomTrigger.RandMode.RandomRepeat, "A", "B", "C");
+		int middle = 0;
+		for (int i = 0; i < 1200; i++)
+		{
+			if (i > 0) picker.SetActive(true);
+			Host.Frame(0.1f);
+			if (targets[1].activeSelf) middle++;
+		}
+		Assert.InRange(middle, 300, 500);
 	}
 
 	[Fact]
@@ -352,7 +388,7 @@ public class EventTests
 		{
 			door = new GameObject("Door");
 			var events = Events(door, Play.Inactive("Lamp"));
-			var call = new GameObject("Call").AddComponent<at_ScriptTrigger>();
+			var call = Play.Volume("Call").AddComponent<at_ScriptTrigger>();
 			call.receiverObject = events.gameObject;
 			call.methodToCall = "RequestEventStep";
 			call.valueType = at_ScriptTrigger.ValueType.Integer;
@@ -364,7 +400,10 @@ public class EventTests
 			typo.methodToCall = "RequestEventStep()";
 			typo.relayOnActivate = true;
 		});
-		Host.Run(0.5f, 0.1f);
+		Host.Frame(0.1f);
+		// Relaying on activation, it waits out its delay whoever enters its volume
+		Host.SendTrigger(GameObject.Find("Call"), "OnTriggerEnter", new GameObject("Player").AddComponent<CharacterController>());
+		Host.Run(0.4f, 0.1f);
 		Assert.True(door.activeSelf);
 		Assert.False(typo.enabled);
 		Host.Run(0.2f, 0.1f);
@@ -375,7 +414,10 @@ public class EventTests
 	public void AToolSetupWritesItsValueIntoTheNamedFieldAfterItsDelay()
 	{
 		at_IntervalTrigger clock = null;
-		at_ToolSetup wrong = null;
+		at_ToolSetup wrong = null, lost = null;
+		at_EconomyManager vault = null;
+		at_EconomyTrigger payout = null;
+		at_MathRelay relay = null;
 		Play.Scene(() =>
 		{
 			clock = new GameObject("Clock").AddComponent<at_IntervalTrigger>();
@@ -388,12 +430,38 @@ public class EventTests
 			wrong = new GameObject("Wrong").AddComponent<at_ToolSetup>();
 			wrong.tool = clock;
 			wrong.propertyName = "period";
+
+			// A script found by name is the object's one of the field's type; a field of a base script type takes any script
+			var bank = new GameObject("Bank");
+			bank.AddComponent<at_LockGameObject>();
+			vault = bank.AddComponent<at_EconomyManager>();
+			payout = Play.Inactive("Payout").AddComponent<at_EconomyTrigger>();
+			foreach (string input in new[] { "Bank", "Nobody" })
+			{
+				var link = new GameObject("Link to " + input).AddComponent<at_ToolSetup>();
+				link.tool = payout;
+				link.setupDelay = 0.5f;
+				link.propertyName = "economyManager";
+				link.propertyType = at_ToolSetup.PropType.Script;
+				link.findInputByName = true;
+				link.inputName = input;
+				lost = link;
+			}
+			relay = Play.Inactive("Relay").AddComponent<at_MathRelay>();
+			var source = new GameObject("Source").AddComponent<at_ToolSetup>();
+			source.tool = relay;
+			source.propertyName = "scriptSource";
+			source.propertyType = at_ToolSetup.PropType.Script;
+			source.scriptInput = clock;
 		});
 		Host.Run(0.4f, 0.1f);
 		Assert.Equal(0f, clock.interval);
 		Assert.False(wrong.enabled);
+		Assert.False(lost.enabled);
 		Host.Run(0.3f, 0.1f);
 		Assert.Equal(4f, clock.interval);
+		Assert.Same(vault, payout.economyManager);
+		Assert.Same(clock, relay.scriptSource);
 	}
 
 	[Fact]

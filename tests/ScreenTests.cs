@@ -32,8 +32,15 @@ public class ScreenTests
 			trigger.economyManager = coins;
 			trigger.triggerAmount = 2f;
 			trigger.resetOnTrigger = true;
+			var bonus = Play.Volume("Bonus").AddComponent<at_EconomyTrigger>();
+			bonus.economyManager = coins;
+			bonus.triggerAmount = 1f;
+			bonus.relayOnActivate = true;
+			bonus.relayDelay = 5f;
 		});
 		Host.Frame(0.1f);
+		// Relaying on activation, the bonus waits out its delay whoever enters its volume
+		Host.SendTrigger(GameObject.Find("Bonus"), "OnTriggerEnter", player.GetComponent<Collider>());
 		Host.SendTrigger(volume, "OnTriggerEnter", player.GetComponent<Collider>());
 		Assert.False(volume.activeSelf);
 		volume.SetActive(true);
