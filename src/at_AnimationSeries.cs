@@ -116,10 +116,10 @@ public class at_AnimationSeries : MonoBehaviour {
 		if (currentStep == -1){
 			ResetBirthTime();
 			// When maxStartDelay is above startDelay, the clamp yields maxStartDelay. The delay is
-			// then startDelay plus a random share of maxStartDelay; for example, 1 and 3 give a
-			// value between 1 and 4.
+			// then startDelay plus a random share of the range up to maxStartDelay; for example, 1
+			// and 3 give a value between 1 and 3.
 			if (maxStartDelay <= startDelay) nextAnimTime = startDelay;
-			else nextAnimTime = startDelay + UnityEngine.Random.value * Mathf.Clamp(maxStartDelay,startDelay,maxStartDelay);
+			else nextAnimTime = startDelay + UnityEngine.Random.value * (Mathf.Clamp(maxStartDelay,startDelay,maxStartDelay) - startDelay);
 			if (targetGO != null) targetAnimationComponent = targetGO.GetComponent<Animation>();
 			if (defaultIdle != null && targetGO != null && targetAnimationComponent != null) targetAnimationComponent.CrossFade(defaultIdle.name);
 		}
@@ -261,7 +261,7 @@ public class at_AnimationSeries : MonoBehaviour {
 		// starts immediately.
 		if (startDelay > 0f) {
 			if (maxStartDelay <= startDelay) nextAnimTime = dt + startDelay;
-			else nextAnimTime = dt + startDelay + UnityEngine.Random.value * Mathf.Clamp(maxStartDelay,startDelay,maxStartDelay);
+			else nextAnimTime = dt + startDelay + UnityEngine.Random.value * (Mathf.Clamp(maxStartDelay,startDelay,maxStartDelay) - startDelay);
 			if (defaultIdle != null) targetAnimationComponent.CrossFade(defaultIdle.name);
 
 		}else{//backwards-compatibility no start delay defined

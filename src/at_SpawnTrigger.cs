@@ -77,9 +77,7 @@ public class at_SpawnTrigger : MonoBehaviour {
 			instance.name = spawnName;
 			if(spawnTarget != null){
 				instance.transform.position = spawnTarget.transform.position; // Remember, this is an object spawning not a particle spawning.
-				// Rotate adds the target's angles to the prefab's own rotation instead of
-				// replacing it.
-				instance.transform.Rotate(spawnTarget.transform.eulerAngles);
+				instance.transform.rotation = spawnTarget.transform.rotation;
 				instance.transform.localScale = spawnTarget.transform.localScale;
 			}
 			else Debug.LogWarning("--- Spawn Trigger [AddPrefab] : " + gameObject.name + " Spawn Target is missing. Will ignore.");

@@ -37,6 +37,17 @@ public class at_TimeDilator : MonoBehaviour
 			ResetBirthTime();
 	}
 
+	// Switched off mid-dilation, as on a level change, time runs at its normal rate again.
+	void OnDisable()
+	{
+		if (isDilated)
+		{
+			Time.timeScale = 1f;
+			Time.fixedDeltaTime = 0.02f * Time.timeScale;
+			isDilated = false;
+		}
+	}
+
 	//Configure initial values and initialize variables;
 	void Start()
 	{
@@ -104,9 +115,9 @@ public class at_TimeDilator : MonoBehaviour
 			Time.fixedDeltaTime = 0.02f * Time.timeScale;
 			isDilated = true;
 		}
-		else if (isDilated && now > timeDilationDelay + timeDilationDuration)
+		else if (now > timeDilationDelay + timeDilationDuration)
 		{
-			//Dilation has ended.
+			//Dilation has ended, or was too short to begin.
 			Time.timeScale = 1f;
 			Time.fixedDeltaTime = 0.02f * Time.timeScale;
 			isDilated = false;

@@ -108,10 +108,11 @@ public class at_VolumeThruster : MonoBehaviour
 					thrustVect.Normalize();
 				}
 
-				// Scaling happens before rotation, so useLocalSpace only turns the direction.
+				// Scaling happens before rotation, so useLocalSpace only turns the direction; a
+				// radial direction is already in world space.
 				thrustVect *= thrustMagnitude;
 
-				if (useLocalSpace)					
+				if (useLocalSpace && thrustVector != Vector3.zero)					
 					thrustVect = Quaternion.Euler(gameObject.transform.eulerAngles) * thrustVect;				
 				
 				// A Rigidbody takes priority; a CharacterController is only moved when no

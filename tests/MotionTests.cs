@@ -38,7 +38,8 @@ public class MotionTests
 	[Fact]
 	public void AnAnimationSeriesPlaysEachStepOncePlusItsLoops()
 	{
-		Animation anim = null, late = null;
+		Animation anim = null, late = null, slow = null;
+		at_AnimationSeries ranged = null;
 		Play.Scene(() =>
 		{
 			var hero = new GameObject("Hero");
@@ -58,6 +59,17 @@ public class MotionTests
 			delayed.targetGO = villain;
 			delayed.startDelay = 0.5f;
 			delayed.animSeries = new[] { new at_AnimationSeries.AnimStep { animClip = wave, loops = 3 } };
+			// A start delay range starts step 0 within it, also when enabled again
+			var sloth = new GameObject("Sloth");
+			slow = sloth.AddComponent<Animation>();
+			slow.AddClip(wave, "Wave");
+			slow.AddClip(bow, "Bow");
+			ranged = new GameObject("Ranged").AddComponent<at_AnimationSeries>();
+			ranged.targetGO = sloth;
+			ranged.defaultIdle = bow;
+			ranged.startDelay = 100f;
+			ranged.maxStartDelay = 100.1f;
+			ranged.animSeries = new[] { new at_AnimationSeries.AnimStep { animClip = wave } };
 		});
 		Host.Run(0.8f, 0.1f);
 		Assert.True(late.IsPlaying("Wave"));
@@ -65,6 +77,15 @@ public class MotionTests
 		Assert.True(anim.IsPlaying("Wave"));
 		Host.Run(1f, 0.1f);
 		Assert.True(anim.IsPlaying("Bow"));
+
+		for (int pass = 0; pass < 2; pass++)
+		{
+			Host.Run(pass == 0 ? 97.8f : 100.3f, 0.1f);
+			Assert.True(slow.IsPlaying("Wave"));
+			Host.Run(1.5f, 0.1f);
+			Assert.False(ranged.enabled);
+			ranged.enabled = true;
+		}
 	}
 
 	[Fact]
@@ -84,6 +105,10 @@ public class MotionTests
 		Host.Frame(0.1f);
 		Assert.True(hint.activeSelf);
 		eye.transform.Rotate(new Vector3(0f, 60f, 0f));
+		Host.Frame(0.1f);
+		Assert.False(hint.activeSelf);
+		// Behind the camera it is out of view too
+		eye.transform.Rotate(new Vector3(0f, 120f, 0f));
 		Host.Frame(0.1f);
 		Assert.False(hint.activeSelf);
 	}
@@ -259,12 +284,22 @@ public class MotionTests
 		Host.Run(1f, 0.1f);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(0.02f, Time.fixedDeltaTime, 4);
+
+		// Switched off mid-dilation, it restores time at once
+		var pause = new GameObject("Pause").AddComponent<at_TimeDilator>();
+		pause.timeDilation = 0.5f;
+		pause.timeDilationDuration = 5f;
+		Host.Run(0.2f, 0.1f);
+		Assert.Equal(0.5f, Time.timeScale);
+		pause.gameObject.SetActive(false);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(0.02f, Time.fixedDeltaTime, 4);
 	}
 
 	[Fact]
 	public void AVolumeThrusterPushesRigidbodiesAndCharacterControllersInside()
 	{
-		GameObject fan = null, crate = null, player = null;
+		GameObject fan = null, crate = null, player = null, vent = null, ball = null;
 		Play.Scene(() =>
 		{
 			fan = Play.Volume("Fan");
@@ -276,14 +311,27 @@ public class MotionTests
 			crate.AddComponent<Rigidbody>();
 			player = new GameObject("Player");
 			player.AddComponent<CharacterController>();
+			// A turned vent with no thrust vector pushes straight out from its centre
+			vent = At("Vent", new Vector3(0f, 0f, -10f));
+			vent.AddComponent<CapsuleCollider>().isTrigger = true;
+			vent.transform.eulerAngles = new Vector3(0f, 90f, 0f);
+			var radial = vent.AddComponent<at_VolumeThruster>();
+			radial.thrustVector = Vector3.zero;
+			radial.thrustMagnitude = 10f;
+			radial.useLocalSpace = true;
+			ball = At("Ball", new Vector3(0f, 0f, -5f));
+			ball.AddComponent<Collider>();
+			ball.AddComponent<Rigidbody>();
 		});
 		Host.Frame(0.02f);
 		Host.SendTrigger(fan, "OnTriggerStay", crate.GetComponent<Collider>());
 		Host.SendTrigger(fan, "OnTriggerStay", player.GetComponent<Collider>());
+		Host.SendTrigger(vent, "OnTriggerStay", ball.GetComponent<Collider>());
 		Assert.Equal(Vector3.zero, crate.GetComponent<Rigidbody>().velocity);
 		Host.Frame(0.02f);
 		Near(new Vector3(0f, -9.81f, 10f), crate.GetComponent<Rigidbody>().velocity);
 		Near(new Vector3(0f, 0f, 0.2f), player.transform.position);
+		Near(new Vector3(0f, -9.81f, 10f), ball.GetComponent<Rigidbody>().velocity);
 	}
 
 	[Fact]
