@@ -77,7 +77,7 @@ public class at_CaptionsManager : MonoBehaviour
 
 
 	// ------------------------------------------------------------------------
-	// STEP 1 : Awake loop. Define logging.
+	// Awake loop. Define logging.
 	// ------------------------------------------------------------------------
 	
 	void Awake ()
@@ -88,7 +88,7 @@ public class at_CaptionsManager : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 2 : OnEnable loop. Add event listener for scene call even reset text.
+	// OnEnable loop. Add event listener for scene call even reset text.
 	// ------------------------------------------------------------------------
 	
 	void OnEnable ()
@@ -98,7 +98,7 @@ public class at_CaptionsManager : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 3 : OnDisable loop. Remove event listener for scene call even reset text.
+	// OnDisable loop. Remove event listener for scene call even reset text.
 	// ------------------------------------------------------------------------
 	
 	void OnDisable ()
@@ -108,7 +108,7 @@ public class at_CaptionsManager : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 4 : Handle Scene Load - a little extra safety empty array and text.
+	// Handle Scene Load - a little extra safety empty array and text.
 	// ------------------------------------------------------------------------
 	
 	void HandleSceneLoad (Scene sceneLoaded, LoadSceneMode loadMode)
@@ -122,7 +122,7 @@ public class at_CaptionsManager : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 5 : Start loop. Check that data is not invalid.
+	// Start loop. Check that data is not invalid.
 	// ------------------------------------------------------------------------
 	
 	void Start ()
@@ -160,7 +160,7 @@ public class at_CaptionsManager : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 6 : ResetBirthTime method.
+	// ResetBirthTime method.
 	// ------------------------------------------------------------------------
 	
 	void ResetBirthTime ()
@@ -170,7 +170,7 @@ public class at_CaptionsManager : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 7 : Now method. Is called anytime the current time is required.
+	// Now method. Is called anytime the current time is required.
 	// ------------------------------------------------------------------------
 	
 	float Now ()
@@ -188,7 +188,7 @@ public class at_CaptionsManager : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 8 : Update loop. If the expected duration of time has not elapsed, do nothing. Otherwise, advance to the next caption text in the series.
+	// Update loop. If the expected duration of time has not elapsed, do nothing. Otherwise, advance to the next caption text in the series.
 	// ------------------------------------------------------------------------
 	
 	void Update ()
@@ -302,7 +302,7 @@ public class at_CaptionsManager : MonoBehaviour
 		int textAreaWidth = Screen.width;
 		// The padding is scaled by screen width twice. For example, at 2048 px with 0.05 padding:
 		// 2048/1024 * 0.05 * 2048 ≈ 205 px per side, so the text area is 1638 px wide.
-		textAreaWidth -= Mathf.RoundToInt ((float)Screen.width / optimizedWidth * (captionsTextPadding * Screen.width)) * 2;
+		textAreaWidth -= Mathf.RoundToInt (Screen.width / optimizedWidth * (captionsTextPadding * Screen.width)) * 2;
 		
 		int index = 0;
 		int lastPossibleBreak = 0;
@@ -379,7 +379,7 @@ public class at_CaptionsManager : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 9 : OnGUI loop. If captions text is valid and captions are not muted, display captions text using the current style.
+	// OnGUI loop. If captions text is valid and captions are not muted, display captions text using the current style.
 	// ------------------------------------------------------------------------
 	
 	void OnGUI ()
@@ -388,27 +388,24 @@ public class at_CaptionsManager : MonoBehaviour
 			
 		GUI.depth = captionsDepth;
 		
-		// GUIStyle is a reference type, so tempStyle is the same object as captionsStyle, and
-		// changes to padding and colour persist on it.
-		GUIStyle tempStyle = captionsStyle;
-		
-		tempStyle.padding = new RectOffset ();
+		// Padding and colour are set on captionsStyle itself, so the changes persist on it.
+		captionsStyle.padding = new RectOffset ();
 
 		// All sizes are tuned for a screen 1024 px wide. For example, at 1920 px the scaler is
 		// 1.875, so a font size of 30 becomes 56.
-		float scaler = (float)Screen.width / optimizedWidth;
+		float scaler = Screen.width / optimizedWidth;
 		
 		captionsFontSize = Mathf.Max (captionsFontSize, 0);
-		captionsStyle.fontSize = Mathf.RoundToInt ((float)captionsFontSize * scaler);
+		captionsStyle.fontSize = Mathf.RoundToInt (captionsFontSize * scaler);
 		
 		captionsTextPadding = Mathf.Clamp (captionsTextPadding, 0f, 0.6f);
-		float paddingOffset = (float)captionsTextPadding * (float)Screen.width * scaler * 2;
+		float paddingOffset = captionsTextPadding * Screen.width * scaler * 2;
 		
 		string lineBrokenText = LineBreaksByCalcSize (captionString);
 		
 		// The label is moved up by one line height for each line, so that all of the wrapped text
 		// stays above the bottom margin.
-		float overrideLineHeight = (1 + numBreaks) * tempStyle.lineHeight;
+		float overrideLineHeight = (1 + numBreaks) * captionsStyle.lineHeight;
 		
 		Vector2 captionDimensions = new Vector2 ();
 		captionDimensions.x = Mathf.RoundToInt (paddingOffset / 2);
@@ -420,10 +417,10 @@ public class at_CaptionsManager : MonoBehaviour
 		offset.x = Mathf.RoundToInt (scaler);
 		offset.y = Mathf.RoundToInt (scaler) * 2;
 		
-		tempStyle.normal.textColor = Color.black;
-		GUI.Label (new Rect (captionDimensions.x, Screen.height - captionDimensions.y - overrideLineHeight, (Screen.width - ((captionDimensions.x - offset.x) * 2)), captionDimensions.y), lineBrokenText, tempStyle);
+		captionsStyle.normal.textColor = Color.black;
+		GUI.Label (new Rect (captionDimensions.x, Screen.height - captionDimensions.y - overrideLineHeight, (Screen.width - ((captionDimensions.x - offset.x) * 2)), captionDimensions.y), lineBrokenText, captionsStyle);
 
-		tempStyle.normal.textColor = captionsTextColor;
-		GUI.Label (new Rect (captionDimensions.x - offset.x, Screen.height - captionDimensions.y - overrideLineHeight - offset.y, (Screen.width - ((captionDimensions.x - offset.x) * 2)), captionDimensions.y), lineBrokenText, tempStyle);
+		captionsStyle.normal.textColor = captionsTextColor;
+		GUI.Label (new Rect (captionDimensions.x - offset.x, Screen.height - captionDimensions.y - overrideLineHeight - offset.y, (Screen.width - ((captionDimensions.x - offset.x) * 2)), captionDimensions.y), lineBrokenText, captionsStyle);
 	}
 }

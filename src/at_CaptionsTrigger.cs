@@ -27,7 +27,7 @@ public class at_CaptionsTrigger : MonoBehaviour
 
 
 	// ------------------------------------------------------------------------
-	// STEP 1 : Awake loop. Define logging.
+	// Awake loop. Define logging.
 	// ------------------------------------------------------------------------
 	
 	void Awake ()
@@ -37,7 +37,7 @@ public class at_CaptionsTrigger : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 2 : OnEnable loop. Reset birth time. Auto calculate durations if required.
+	// OnEnable loop. Reset birth time. Auto calculate durations if required.
 	// ------------------------------------------------------------------------
 	
 	void OnEnable ()
@@ -57,7 +57,7 @@ public class at_CaptionsTrigger : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 3 : Start loop. Check that data is not invalid.
+	// Start loop. Check that data is not invalid.
 	// ------------------------------------------------------------------------
 	
 	void Start ()
@@ -82,7 +82,7 @@ public class at_CaptionsTrigger : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 4 : ResetBirthTime method.
+	// ResetBirthTime method.
 	// ------------------------------------------------------------------------
 	
 	void ResetBirthTime ()
@@ -92,7 +92,7 @@ public class at_CaptionsTrigger : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 5 : Now method. Is called anytime the current time is required.
+	// Now method. Is called anytime the current time is required.
 	// ------------------------------------------------------------------------
 	
 	float Now ()
@@ -108,7 +108,7 @@ public class at_CaptionsTrigger : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 6 : Update loop. Run OnTrigger method anytime after CaptionDelay has elapsed.
+	// Update loop. Run OnTrigger method anytime after CaptionDelay has elapsed.
 	// ------------------------------------------------------------------------
 	
 	void Update ()
@@ -118,7 +118,7 @@ public class at_CaptionsTrigger : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 7 : OnTrigger method.
+	// OnTrigger method.
 	// ------------------------------------------------------------------------
 	
 	void OnTrigger ()

@@ -36,7 +36,7 @@ public class at_MovieTrigger : MonoBehaviour
 
 
 	// ------------------------------------------------------------------------
-	// STEP 1 : Awake loop. Define logging.
+	// Awake loop. Define logging.
 	// ------------------------------------------------------------------------
 	
 	void Awake ()
@@ -46,7 +46,7 @@ public class at_MovieTrigger : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 2 : Start loop. Check that data is not invalid. Get audio source if available - add one if not.
+	// Start loop. Check that data is not invalid. Get audio source if available - add one if not.
 	// ------------------------------------------------------------------------
 	
 	void Start ()
@@ -85,7 +85,7 @@ public class at_MovieTrigger : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 3 : Update loop. If movie action has been triggered, do nothing. Otherwise, do action.
+	// Update loop. If movie action has been triggered, do nothing. Otherwise, do action.
 	// ------------------------------------------------------------------------
 	
 	void Update ()
@@ -95,7 +95,7 @@ public class at_MovieTrigger : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 4 : DoAction method. Play, Pause, Stop or Replay.
+	// DoAction method. Play, Pause, Stop or Replay.
 	// ------------------------------------------------------------------------
 	
 	void DoAction ()
