@@ -168,11 +168,11 @@ public class at_MenuManager : MonoBehaviour
 				string tooltip = buttons[idx].buttonTooltip;
 				
 				// Show button labels dependent on toggle-able state.
-				string idxText;
+				string label;
 				if (buttons[idx].buttonPressed == false)
-					idxText = buttons[idx].buttonLabel;
+					label = buttons[idx].buttonLabel;
 				else
-					idxText = buttons[idx].buttonAltLabel;
+					label = buttons[idx].buttonAltLabel;
 				
 				float left = (buttons[idx].buttonLeft * screenWidth);
 				float top = (buttons[idx].buttonTop * screenHeight);
@@ -188,10 +188,10 @@ public class at_MenuManager : MonoBehaviour
 						}
 				
 				if (forceDisableButton)
-					GUI.Button(new Rect(left, top, (buttons[idx].buttonWidth * screenWidth), (buttons[idx].buttonHeight * screenHeight)), new GUIContent(idxText, null, tooltip), disabledButtonStyle);
+					GUI.Button(new Rect(left, top, (buttons[idx].buttonWidth * screenWidth), (buttons[idx].buttonHeight * screenHeight)), new GUIContent(label, null, tooltip), disabledButtonStyle);
 				else
 				{
-					if (GUI.Button(new Rect(left, top, (buttons[idx].buttonWidth * screenWidth), (buttons[idx].buttonHeight * screenHeight)), new GUIContent(idxText, null, tooltip), buttonStyle))
+					if (GUI.Button(new Rect(left, top, (buttons[idx].buttonWidth * screenWidth), (buttons[idx].buttonHeight * screenHeight)), new GUIContent(label, null, tooltip), buttonStyle))
 					{
 						// The press is toggled before the Scene Manager is called, so MenuUpdate
 						// sees the new state.

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -109,22 +108,19 @@ public class at_MenuTrigger : MonoBehaviour
     {
         // Holds one previous pressed state per control, in the same order as buttonControls. If
         // labels repeat on the Menu Manager, the last match wins.
-        bool[] presses = new bool[buttonControls.Length];
+        buttonPress = new bool[buttonControls.Length];
         int k = 0;
         foreach (ButtonControl bc in buttonControls)
         {
             foreach (at_MenuManager.MenuButton btn in menuManager.buttons)
                 if (btn.buttonLabel == bc.buttonLabel)
-                    presses[k] = btn.buttonPressed;
+                    buttonPress[k] = btn.buttonPressed;
             k++;
         }
-        buttonPress = presses;
 
         for (int i = 0; i < buttonControls.Length; i++)
         {
-            // Bitwise | on two bools still yields the logical OR here, but both sides are always
-            // evaluated.
-            if (buttonControls[i].buttonAction == ButtonAct.activeMatchPress |
+            if (buttonControls[i].buttonAction == ButtonAct.activeMatchPress ||
                 buttonControls[i].buttonAction == ButtonAct.activeOppositePress)
             {
                 foreach (at_MenuManager.MenuButton btn in menuManager.buttons)

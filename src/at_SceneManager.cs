@@ -99,11 +99,11 @@ public class at_SceneManager : MonoBehaviour {
 				bool foundControl = false;
 				
 				// Cache the control being checked
-				string tControl = controls[i].buttonLabel;
+				string controlLabel = controls[i].buttonLabel;
 				
 				// Search buttons for a matching control and set state
 				for (int k = 0; k < menu.buttons.Length; k++) {
-					if (menu.buttons[k].buttonLabel == tControl) {
+					if (menu.buttons[k].buttonLabel == controlLabel) {
 						foundControl = true;												// control found
 						
 						// If this is a cycle control, also set corresponding button pressed value to true
@@ -116,7 +116,7 @@ public class at_SceneManager : MonoBehaviour {
 
 				// If this control does not match anything in the menu, it may have to be removed from the controls array
 				if (!foundControl) {
-					Debug.LogWarning ("--- SceneManager [Start] : " + gameObject.name + " Control " + tControl + " has no corresponding button on " + menu.gameObject.name + ". Will ignore.");
+					Debug.LogWarning ("--- SceneManager [Start] : " + gameObject.name + " Control " + controlLabel + " has no corresponding button on " + menu.gameObject.name + ". Will ignore.");
 					// Remove this item from the array using index value
 					controls.RemoveAt (i);
 					// Step back after RemoveAt so the element shifted into this index is still
@@ -465,8 +465,8 @@ public class at_SceneManager : MonoBehaviour {
 		SFXObjects = FindObjectsOfType (typeof(at_SFXObject)) as at_SFXObject[];
 		
 		if (SFXObjects.Length > 0) {
-			foreach (at_SFXObject i in SFXObjects) {
-				i.Mute (mute);
+			foreach (at_SFXObject sfx in SFXObjects) {
+				sfx.Mute (mute);
 			}			
 		}
 	}
@@ -476,8 +476,8 @@ public class at_SceneManager : MonoBehaviour {
 		SFXObjects = FindObjectsOfType (typeof(at_SFXObject)) as at_SFXObject[];
 
 		if (SFXObjects.Length > 0) {
-			foreach (at_SFXObject i in SFXObjects) {
-				if (i.soundType == type) i.Mute (mute);
+			foreach (at_SFXObject sfx in SFXObjects) {
+				if (sfx.soundType == type) sfx.Mute (mute);
 			}			
 		}
 	}
