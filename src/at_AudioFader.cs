@@ -263,7 +263,7 @@ public class at_AudioFader : MonoBehaviour
 	}
 
 	//Fade the Audio Source volume value(s).	
-	void DoFade(float progress)
+	void DoFade(float volume)
 	{
 		// Stops further writes after Start aborted, and after the final DoFade when the component
 		// is only disabled.
@@ -271,7 +271,7 @@ public class at_AudioFader : MonoBehaviour
 			return;
 
 		//Clamp in case of curves going outside the value bounds.
-		float thisValue = Mathf.Clamp(progress, 0f, 1f);
+		float thisValue = Mathf.Clamp(volume, 0f, 1f);
 
 		//Do each Audio Source volume over time.
 		if (savedAudios.Length > 0)
@@ -282,4 +282,4 @@ public class at_AudioFader : MonoBehaviour
 			}
 		}
 	}
-};
+}

@@ -61,26 +61,26 @@ public class at_MusicManager : MonoBehaviour
 		else channelB.mute = mute;
 	}
 	
-	public void MixClip(string mClip)
+	public void MixClip(string clipName)
 	{
-		if (mClip == "" || !enabled) return;
+		if (clipName == "" || !enabled) return;
 		// faderTarget 1 means channel B is the current music, so a request for the clip it already
 		// holds is ignored.
-		if (faderTarget == 1f && channelB.clip != null && channelB.clip.name == mClip) return;
-		if (faderTarget != 1f && channelA.clip != null && channelA.clip.name == mClip) return;
+		if (faderTarget == 1f && channelB.clip != null && channelB.clip.name == clipName) return;
+		if (faderTarget != 1f && channelA.clip != null && channelA.clip.name == clipName) return;
 		if (faderTarget == 1f) 
 		{
 			// Fader jumps to 1 so channel A fades in from silence while B fades out.
 			fader = 1f;
-			channelA.clip = (AudioClip)Resources.Load(mClip);
-			if (channelA.clip == null && logging) Debug.LogWarning("--- MusicManager [MixClip] : " + this.gameObject.name + " ChannelA failed to load clip '" + mClip  + "'. Ensure this clip is found within a folder named Resources to allow dynamic loading. Will fade to empty clip.");
+			channelA.clip = (AudioClip)Resources.Load(clipName);
+			if (channelA.clip == null && logging) Debug.LogWarning("--- MusicManager [MixClip] : " + this.gameObject.name + " ChannelA failed to load clip '" + clipName  + "'. Ensure this clip is found within a folder named Resources to allow dynamic loading. Will fade to empty clip.");
 			channelA.Play();
 			faderTarget = 0f;
 		}
 		else 
 		{
-			channelB.clip = (AudioClip)Resources.Load(mClip);
-			if (channelB.clip == null && logging) Debug.LogWarning("--- MusicManager [MixClip] : " + this.gameObject.name + " ChannelB failed to load clip '" + mClip  + "'. Ensure this clip is found within a folder named Resources to allow dynamic loading. Will fade to empty clip.");
+			channelB.clip = (AudioClip)Resources.Load(clipName);
+			if (channelB.clip == null && logging) Debug.LogWarning("--- MusicManager [MixClip] : " + this.gameObject.name + " ChannelB failed to load clip '" + clipName  + "'. Ensure this clip is found within a folder named Resources to allow dynamic loading. Will fade to empty clip.");
 			channelB.Play();
 			faderTarget = 1f;
 		}
