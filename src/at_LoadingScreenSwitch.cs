@@ -10,7 +10,7 @@ public class at_LoadingScreenSwitch : MonoBehaviour
     public Texture loadingScreenTexture;
 
     private bool logging;
-    private at_SceneManager sm;
+    private at_SceneManager sceneManager;
 
     void Awake()
     {
@@ -23,8 +23,8 @@ public class at_LoadingScreenSwitch : MonoBehaviour
     {
         // Only one Scene Manager is used. If there are several, which one is found is not
         // specified.
-        sm = FindObjectOfType<at_SceneManager>();
-        if (sm == null)
+        sceneManager = FindObjectOfType<at_SceneManager>();
+        if (sceneManager == null)
         {
             if (logging)
                 Debug.LogError("--- LoadingScreenSwitch [Start] : " +
@@ -32,6 +32,6 @@ public class at_LoadingScreenSwitch : MonoBehaviour
             enabled = false;
         }
         else
-            sm.loadingScreen = loadingScreenTexture;
+            sceneManager.loadingScreen = loadingScreenTexture;
     }
 }

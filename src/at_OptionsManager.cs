@@ -11,7 +11,7 @@ public class at_OptionsManager : MonoBehaviour {
 	[Tooltip("The options available in this scene, as defined by trigger system objects that are destroyed based on a toggle control defined in the Menu Manager.")]
 	public OptionConfig[] options;
 	
-	private at_SceneManager scene;								// A link to the SceneManager object
+	private at_SceneManager sceneManager;						// A link to the SceneManager object
 	
 	private bool logging;										// Logging flag, true in debug builds
 
@@ -28,10 +28,10 @@ public class at_OptionsManager : MonoBehaviour {
 		if (options.Length < 1 && logging) Debug.LogWarning ("--- OptionsManager [Start] : " + gameObject.name + " Options array is empty. Will ignore.");
 	
 		// Find scene manager in this scene
-		scene = FindObjectOfType (typeof(at_SceneManager)) as at_SceneManager;
+		sceneManager = FindObjectOfType (typeof(at_SceneManager)) as at_SceneManager;
 		// Without a scene manager the component disables itself, so no option is ever read and
 		// nothing listed in any option is destroyed.
-		if (scene == null) {
+		if (sceneManager == null) {
 			if (logging) Debug.LogError ("--- OptionsManager [Start] : " + gameObject.name + " cannot find valid scene manager. Aborting.");
 			enabled = false;
 			return;
@@ -41,8 +41,8 @@ public class at_OptionsManager : MonoBehaviour {
 		for (int i = 0; i < options.Length; i++) {
 			// A label with no matching control keeps the optionEnabled value set in the Inspector,
 			// since GetOptions skips it.
-			if (!scene.HasOption(options[i].optionLabel) && logging)
-				Debug.LogWarning ("--- OptionsManager [Start] : " + gameObject.name + " Option " + options[i].optionLabel + " has no matching control found on Scene Manager " + scene.gameObject.name + ". Will use off value for this option.");
+			if (!sceneManager.HasOption(options[i].optionLabel) && logging)
+				Debug.LogWarning ("--- OptionsManager [Start] : " + gameObject.name + " Option " + options[i].optionLabel + " has no matching control found on Scene Manager " + sceneManager.gameObject.name + ". Will use off value for this option.");
 		}
 	}
 
@@ -51,7 +51,7 @@ public class at_OptionsManager : MonoBehaviour {
 	/// list from the menu, has run before options are read.
 	/// </summary>
 	void Update () {
-		if (options.Length <= 0 || scene == null) return;
+		if (options.Length <= 0 || sceneManager == null) return;
 		
 		// See if any of the Options should destroy their parts based on saved settings
 		GetOptions ();
@@ -72,7 +72,7 @@ public class at_OptionsManager : MonoBehaviour {
 		for (int i = 0; i < options.Length; i++) {
 			// Cycle controls always report true, so an option tied to a cycle label is enabled
 			// whenever that label is the current one.
-			if (scene.HasOption (options[i].optionLabel)) options[i].optionEnabled = scene.GetOptionState (options[i].optionLabel);
+			if (sceneManager.HasOption (options[i].optionLabel)) options[i].optionEnabled = sceneManager.GetOptionState (options[i].optionLabel);
 		}		
 	}
 
