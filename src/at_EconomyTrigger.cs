@@ -56,8 +56,8 @@ public class at_EconomyTrigger : MonoBehaviour
 	void Start()
 	{
 		// Holders
-		Collider c = this.gameObject.GetComponent<Collider>();
-		Collider2D c2 = this.gameObject.GetComponent<Collider2D>();
+		Collider collider3D = this.gameObject.GetComponent<Collider>();
+		Collider2D collider2D = this.gameObject.GetComponent<Collider2D>();
 		
 		// Validate Economy Manager is present
 		if (economyManager == null)
@@ -83,7 +83,7 @@ public class at_EconomyTrigger : MonoBehaviour
 			if (configureFor2D == false)
 			{
 				// Validate there is a collider attached at all
-				if (c == null)
+				if (collider3D == null)
 				{
 					if (logging)
 						Debug.LogError("--- EconomyTrigger [Start] : " + this.gameObject.name + " Relay On Activate is false but a valid Collider component is missing, which is required to detect collision. Remember to set Is Trigger to true. Aborting.");
@@ -93,7 +93,7 @@ public class at_EconomyTrigger : MonoBehaviour
 				{
 					// GetComponent returns only the first Collider, so a non-trigger first
 					// collider fails validation even when a later one is a trigger.
-					if (c.isTrigger == false)
+					if (collider3D.isTrigger == false)
 					{
 						// If the 1st element isn't a trigger, see if there are more
 						if (this.gameObject.GetComponents<Collider>().Length < 2)
@@ -113,7 +113,7 @@ public class at_EconomyTrigger : MonoBehaviour
 			}
 			else
 			{
-				if (c2 == null)
+				if (collider2D == null)
 				{
 					if (logging)
 						Debug.LogError("--- EconomyTrigger [Start] : " + this.gameObject.name + " Relay On Activate is false but a valid Collider2D component is missing, which is required to detect collision. Remember to set Is Trigger to true. Aborting.");
@@ -121,7 +121,7 @@ public class at_EconomyTrigger : MonoBehaviour
 				}
 				else
 				{
-					if (c2.isTrigger == false)
+					if (collider2D.isTrigger == false)
 					{
 						// If the 1st element isn't a trigger, see if there are more
 						if (this.gameObject.GetComponents<Collider2D>().Length < 2)
@@ -146,16 +146,16 @@ public class at_EconomyTrigger : MonoBehaviour
 		{
 			// Check object for the collider component desired
 			if (configureFor2D == false)
-				c = validCollider.GetComponent<Collider>();
+				collider3D = validCollider.GetComponent<Collider>();
 			else
-				c2 = validCollider.GetComponent<Collider2D>();
+				collider2D = validCollider.GetComponent<Collider2D>();
 		}
 		
 		// Warn if we have a specified trigger collider lacking the collider component desired
 		if (relayOnActivate == false && validCollider != null)
 		{
 			// If there isn't a valid collider on the specific object...
-			if (configureFor2D == false && c == null)
+			if (configureFor2D == false && collider3D == null)
 			{
 				// Clearing validCollider makes the 3D callback accept any capsule collider or
 				// character controller instead.
@@ -164,7 +164,7 @@ public class at_EconomyTrigger : MonoBehaviour
 				validCollider = null;
 			}
 			else
-				if (configureFor2D == true && c2 == null)
+				if (configureFor2D == true && collider2D == null)
 				{
 					// Clearing validCollider makes the 2D callback accept any Collider2D.
 					if (logging)

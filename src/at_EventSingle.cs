@@ -64,14 +64,14 @@ public class at_EventSingle : MonoBehaviour
 	void Start()
 	{
 		// Holders
-		Collider c = this.gameObject.GetComponent<Collider>();
-		Collider2D c2 = this.gameObject.GetComponent<Collider2D>();
+		Collider collider3D = this.gameObject.GetComponent<Collider>();
+		Collider2D collider2D = this.gameObject.GetComponent<Collider2D>();
 
 		// If we're ignoring activation, we will use colliders for trigger events, so we need to validate
 		if (relayOnActivate == false)
 		{
 			// Determine which collider components we can use
-			if ((configureFor2D == false && c == null) || (configureFor2D == true && c2 == null))
+			if ((configureFor2D == false && collider3D == null) || (configureFor2D == true && collider2D == null))
 			{
 				if (logging == true)
 					Debug.LogError("--- EventSingle [Start] : " + this.gameObject.name + " Relay On Activate is false but a valid collider component is missing, which is required to detect collision. Remember to set Is Trigger to true. Aborting.");
@@ -79,7 +79,7 @@ public class at_EventSingle : MonoBehaviour
 			}
 			else
 				// Validate Is Trigger on the provided collider
-				if ((configureFor2D == false && c.isTrigger == false) || (configureFor2D == true && c2.isTrigger == false))
+				if ((configureFor2D == false && collider3D.isTrigger == false) || (configureFor2D == true && collider2D.isTrigger == false))
 				{
 					// If the 1st element isn't a trigger, see if there are more
 					if (this.gameObject.GetComponents<Collider>().Length < 2)
@@ -123,13 +123,13 @@ public class at_EventSingle : MonoBehaviour
 			{
 				// Check object for the collider component desired
 				if (configureFor2D == true)
-					c2 = validCollider.GetComponent<Collider2D>();
+					collider2D = validCollider.GetComponent<Collider2D>();
 				else
-					c = validCollider.GetComponent<Collider>();
+					collider3D = validCollider.GetComponent<Collider>();
 			}
 
 			// Warn if we have a specified trigger collider lacking the collider component desired
-			if (relayOnActivate == false && validCollider != null && ((configureFor2D == false && c == null) || (configureFor2D == true && c2 == null)))
+			if (relayOnActivate == false && validCollider != null && ((configureFor2D == false && collider3D == null) || (configureFor2D == true && collider2D == null)))
 			{
 				if (logging == true)
 					Debug.LogWarning("--- EventSingle [Start] : " + this.gameObject.name + " Valid Collider has no collider component. Will validate any capsule collider.");

@@ -48,12 +48,10 @@ public class at_ScriptTrigger : MonoBehaviour {
 	void Start()
 	{
 		// Local vars
-		Collider co = gameObject.GetComponent<Collider>();
-		Collider2D co2 = gameObject.GetComponent<Collider2D>();
+		Collider collider3D = gameObject.GetComponent<Collider>();
+		Collider2D collider2D = gameObject.GetComponent<Collider2D>();
 		bool foundMethod;
-		MonoBehaviour script;
 		System.Type type;
-		MethodInfo info;
 		
 		// Trigger mode needs a trigger collider of the matching dimension on this object. Only the
 		// first collider returned by GetComponent is checked, so a non-trigger collider listed
@@ -62,14 +60,14 @@ public class at_ScriptTrigger : MonoBehaviour {
 		{
 			if(!configureFor2D)
 			{
-				if(co == null)
+				if(collider3D == null)
 				{
 					if(logging) Debug.LogError ("--- ScriptTrigger [Start] : " +gameObject.name+ " Relay On Activate is false but a valid collider component is missing, which is required to detect collision. Remember to set Is Trigger to true. Aborting.");
 					enabled = false;
 				}
 				else
 				{
-					if(!co.isTrigger)
+					if(!collider3D.isTrigger)
 					{
 						if(gameObject.GetComponents<Collider>().Length < 2)
 						{
@@ -86,14 +84,14 @@ public class at_ScriptTrigger : MonoBehaviour {
 			}
 			else
 			{
-				if(co2 == null)
+				if(collider2D == null)
 				{
 					if(logging) Debug.LogError ("--- ScriptTrigger [Start] : " +gameObject.name+ " Relay On Activate is false but a valid collider2D component is missing, which is required to detect collision. Remember to set Is Trigger to true. Aborting.");
 					enabled = false;
 				}
 				else
 				{
-					if(!co2.isTrigger)
+					if(!collider2D.isTrigger)
 					{
 						if(gameObject.GetComponents<Collider2D>().Length < 2)
 						{
@@ -142,9 +140,9 @@ public class at_ScriptTrigger : MonoBehaviour {
 					{
 						type = s.GetType();
 						
-						foreach(MethodInfo i in type.GetMethods())
+						foreach(MethodInfo method in type.GetMethods())
 						{
-							if(i.Name == methodToCall)
+							if(method.Name == methodToCall)
 							{
 								foundMethod = true;
 								break;
@@ -174,26 +172,26 @@ public class at_ScriptTrigger : MonoBehaviour {
 			}
 		}		
 		
-		// From here co and co2 refer to the Valid Collider's components, not this object's own,
-		// and serve only the warnings below.
+		// From here collider3D and collider2D refer to the Valid Collider's components, not this
+		// object's own, and serve only the warnings below.
 		if(validCollider != null)
 		{
-			if(!configureFor2D) co = validCollider.GetComponent<Collider>();
-			else co2 = validCollider.GetComponent<Collider2D>();
+			if(!configureFor2D) collider3D = validCollider.GetComponent<Collider>();
+			else collider2D = validCollider.GetComponent<Collider2D>();
 		}
 		
 		// A Valid Collider with no collider of the right dimension is cleared, so any collider is
 		// accepted instead of none.
 		if(!relayOnActivate && validCollider != null)
 		{
-			if(!configureFor2D && co == null)
+			if(!configureFor2D && collider3D == null)
 			{
 				if(logging) Debug.LogWarning ("--- ScriptTrigger [Start] : " +gameObject.name+ " Valid Collider " +validCollider.name+ " has no collider component. Will accept any capsule collider.");
 				validCollider = null;
 			}
 			else
 			{
-				if(configureFor2D && co2 == null)
+				if(configureFor2D && collider2D == null)
 				{
 					if(logging) Debug.LogWarning ("--- ScriptTrigger [Start] : " +gameObject.name+ " Valid Collider " +validCollider.name+ " has no collider2D component. Will accept any collider2D.");
 					validCollider = null;
