@@ -71,7 +71,7 @@ The Start() function on checks the values of the Start() cheatSequences and top-
 
 */
 
-int i1 = 0;
+int codeIndex = 0;
 int validCodes = 0;
 
 	foreach (CheatEvent thisCode in codes){
@@ -82,41 +82,41 @@ int validCodes = 0;
 		// would contain the empty string.
 		if (thisCode.cheatCode == ""){
 			if (logging)
-				Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + i1 + " is an empty Cheat Code. Will ignore.");
+				Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + codeIndex + " is an empty Cheat Code. Will ignore.");
 		} else validCode = true;
 		
-		for (int i2 = 0; i2 < codes.Length; i2++){
+		for (int otherIndex = 0; otherIndex < codes.Length; otherIndex++){
 			// IndexOf also matches an identical code, so a duplicate pair is caught here and the
 			// equality branch below is never reached; each element of the pair marks itself
 			// invalid.
-			if (i1 != i2 && codes[i2].cheatCode != "" && thisCode.cheatCode.IndexOf(codes[i2].cheatCode) > -1){
+			if (codeIndex != otherIndex && codes[otherIndex].cheatCode != "" && thisCode.cheatCode.IndexOf(codes[otherIndex].cheatCode) > -1){
 				if (logging){
 					// Only the log text depends on which index is larger; either way the
 					// containing code is counted as invalid.
-					if (i1 > i2){
-						if (thisCode.cheatCode.IndexOf(codes[i2].cheatCode) == 0)
-							Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + i1 + " Cheat Code '"+thisCode.cheatCode+"' is not unique as it contains element " + i2 + " Cheat Code '"+codes[i2].cheatCode+"' within it. Will ignore cheat code '" + thisCode.cheatCode + "'.");
-						else Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + i1 + " Cheat Code '"+thisCode.cheatCode+"' is not unique as it contains element " + i2 + " Cheat Code '"+codes[i2].cheatCode+"' within it. This may cause confusion in using cheat codes. Will ignore.");
+					if (codeIndex > otherIndex){
+						if (thisCode.cheatCode.IndexOf(codes[otherIndex].cheatCode) == 0)
+							Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + codeIndex + " Cheat Code '"+thisCode.cheatCode+"' is not unique as it contains element " + otherIndex + " Cheat Code '"+codes[otherIndex].cheatCode+"' within it. Will ignore cheat code '" + thisCode.cheatCode + "'.");
+						else Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + codeIndex + " Cheat Code '"+thisCode.cheatCode+"' is not unique as it contains element " + otherIndex + " Cheat Code '"+codes[otherIndex].cheatCode+"' within it. This may cause confusion in using cheat codes. Will ignore.");
 					} else {
-						if (thisCode.cheatCode.IndexOf(codes[i2].cheatCode) == 0)
-							Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + i1 + " Cheat Code '"+thisCode.cheatCode+"' is not unique as it contains element " + i2 + " Cheat Code '"+codes[i2].cheatCode+"' within it. Will always ignore cheat code '" + codes[i2].cheatCode + "'.");
-						else Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + i1 + " Cheat Code '"+thisCode.cheatCode+"' is not unique as it contains element " + i2 + " Cheat Code '"+codes[i2].cheatCode+"' within it. Will ignore cheat code '" + codes[i2].cheatCode + "' if preceeded by '" + thisCode.cheatCode.Substring(0, thisCode.cheatCode.Length-codes[i2].cheatCode.Length) + "'.");
+						if (thisCode.cheatCode.IndexOf(codes[otherIndex].cheatCode) == 0)
+							Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + codeIndex + " Cheat Code '"+thisCode.cheatCode+"' is not unique as it contains element " + otherIndex + " Cheat Code '"+codes[otherIndex].cheatCode+"' within it. Will always ignore cheat code '" + codes[otherIndex].cheatCode + "'.");
+						else Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + codeIndex + " Cheat Code '"+thisCode.cheatCode+"' is not unique as it contains element " + otherIndex + " Cheat Code '"+codes[otherIndex].cheatCode+"' within it. Will ignore cheat code '" + codes[otherIndex].cheatCode + "' if preceeded by '" + thisCode.cheatCode.Substring(0, thisCode.cheatCode.Length-codes[otherIndex].cheatCode.Length) + "'.");
 					}
 				}
 				validCode = false;
-			} else if (i1 != i2 && thisCode.cheatCode == codes[i2].cheatCode){
+			} else if (codeIndex != otherIndex && thisCode.cheatCode == codes[otherIndex].cheatCode){
 				if (logging)
-					Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + i1 + " Cheat Code '"+thisCode.cheatCode+"' is not unique. Will ignore.");
+					Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + codeIndex + " Cheat Code '"+thisCode.cheatCode+"' is not unique. Will ignore.");
 				validCode = false;
 			}
 		}
 		
 		if (thisCode.objectToTrigger == null){
 			if (logging)
-				Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + i1 + " Cheat Code '"+thisCode.cheatCode+"' has no Object To Trigger. Will ignore.");
+				Debug.LogWarning("--- CheatManager [Start] : " + gameObject.name + " Codes element " + codeIndex + " Cheat Code '"+thisCode.cheatCode+"' has no Object To Trigger. Will ignore.");
 		} else if (validCode) validCodes++;
 		
-		i1 ++;
+		codeIndex ++;
 	}
 	
 	// Codes are only counted here, never removed; Update still tries every non-empty code that has
@@ -146,8 +146,8 @@ string thisKey = "";
 	//Get the current string value.
 	int heldLength = heldString.Length;
 	
-	//We'll need a boolean to keep track of whether anything was detected.
-	bool noneDetected = false;
+	//We'll need a boolean to keep track of whether the key was accepted.
+	bool keyAccepted = false;
 
 	// We're going to go through each entry of the codes object and see if 
 	// what is entered matches anything. 
@@ -177,14 +177,13 @@ string thisKey = "";
 				// fires once and leaves "a" held.
 				heldString = "";
 			}
-			// Despite the name, true here means a key was accepted into the held string.
-			noneDetected = true;
+			keyAccepted = true;
 			break;
 		}
 	}
 
 	//If nothing detected reset heldString.
-	if (!noneDetected){
+	if (!keyAccepted){
 		//If the heldString is longer than one, start again from the pressed key.
 		if (heldString.Length > 1) heldString = thisKey;
 	

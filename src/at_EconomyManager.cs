@@ -67,7 +67,6 @@ float economyCount; //The count for this particular economy instance.
 /// </summary>
 float oldCount; //The count of the economy after the last update, which will be compared to the current count.
 bool timeRunning; //Whether the time count is counting in this instance.
-bool timeRunDown; //Whether the time count is running down or not.
 /// <summary>
 /// Rate in units per second: -1 counts down one unit each second, 0.5 counts up one unit every two
 /// seconds.
@@ -353,7 +352,7 @@ The OnGUI() function constructs the display value of the economy value audited h
 		//Calculate values for time displays
 		int theMin = 0;
 		// Pad character for the two-digit minutes, seconds and hundredths fields.
-		char zero = char.Parse("0");
+		char zero = '0';
 		// Counted in whole hundredths, so 75.7 gives minutes 1, seconds 15 and hundredths 70.
 		int hundredths = Mathf.RoundToInt (economyCount * 100);
 

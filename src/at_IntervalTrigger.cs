@@ -38,7 +38,7 @@ public class at_IntervalTrigger : MonoBehaviour
 	/// <summary>
 	/// Holds an absolute deadline on the birthTime-relative clock, not a duration.
 	/// </summary>
-	private float setInterval;
+	private float nextTriggerTime;
 
 	///
 	/// MONOBEHAVIOUR METHODS
@@ -144,7 +144,7 @@ public class at_IntervalTrigger : MonoBehaviour
 			// if this tool is still active, establish the first interval
 			if (enabled)
 					{
-					// Skipped when disabled; setInterval then stays zero, and re-enabling the
+					// Skipped when disabled; nextTriggerTime then stays zero, and re-enabling the
 					// component would fire on the first Update.
 					SetInterval ();
 					}
@@ -157,7 +157,7 @@ public class at_IntervalTrigger : MonoBehaviour
 			float timer = Time.timeSinceLevelLoad - birthTime;
 
 			// if the current time is greater or equal to the interval
-			if (timer >= setInterval)
+			if (timer >= nextTriggerTime)
 					{
 					// do a trigger
 					DoTrigger ();
@@ -191,7 +191,7 @@ public class at_IntervalTrigger : MonoBehaviour
 			if (intervalMode == IntervalMode.Regular)
 					{
 					// set the interval
-					setInterval = timer + interval;
+					nextTriggerTime = timer + interval;
 					}
 			// otherwise if the Interval Mode is set to range
 			else if (intervalMode == IntervalMode.Range)
@@ -200,7 +200,7 @@ public class at_IntervalTrigger : MonoBehaviour
 					offset = Random.Range (0f, 1f);
 
 					// set the interval with offset
-					setInterval = timer + interval + ((offset * intervalVariance) - (intervalVariance / 2));
+					nextTriggerTime = timer + interval + ((offset * intervalVariance) - (intervalVariance / 2));
 					}
 			// otherwise the Interval Mode is set to gaussian (or NOT regular or NOT range)
 			else
@@ -215,7 +215,7 @@ public class at_IntervalTrigger : MonoBehaviour
 					effectiveVariance = random * distribution * (intervalVariance / 2);
 
 					// get the next interval
-					setInterval = timer + interval + effectiveVariance;
+					nextTriggerTime = timer + interval + effectiveVariance;
 					}
 			}
 

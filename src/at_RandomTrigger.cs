@@ -242,7 +242,7 @@ public class at_RandomTrigger : MonoBehaviour
 			// Holds the just-drawn last pick while it is swapped back into the pool.
 			int temp;
 			// An index into what is left of the pool.
-			int lastEntry;
+			int swapIndex;
 
 			// if the selection mode is random exhaustive
 			if (selectionMode == RandMode.RandomExhaustive)
@@ -270,17 +270,17 @@ public class at_RandomTrigger : MonoBehaviour
 							if (sortArray.Count == 0 && entry == lastPick)
 									{
 									// get another random option to swap
-									lastEntry = Random.Range (0, tempArray.Count);
+									swapIndex = Random.Range (0, tempArray.Count);
 
 									// store the current pick
 									temp = entry;
 
 									// put the last entry in to the draw, but do so in such a way as to add the last chosen to the end
-									entry = tempArray [lastEntry];
+									entry = tempArray [swapIndex];
 									// The previous pick is put back into the pool instead of
 									// leading the new cycle, so the last item of one cycle never
 									// opens the next.
-									tempArray [lastEntry] = temp;
+									tempArray [swapIndex] = temp;
 									}
 
 							// populate sort with this entry
