@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using System.Collections.Generic;
 
 /* Central manager for the trigger of events, which are expressed as </GameObject> and </MonoBehaviour> activation and deactivation.
