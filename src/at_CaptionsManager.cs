@@ -57,8 +57,6 @@ public class at_CaptionsManager : MonoBehaviour
 	
 	private float birthTime;
 	
-	private bool displayCaptions;
-	
 	private int currentCaption = -1;
 	private float nextCaptionTime;
 	private float nextCaptionDuration;
