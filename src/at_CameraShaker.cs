@@ -127,15 +127,6 @@ public class at_CameraShaker : MonoBehaviour
 	
 	bool							targetCamInit;
 	
-	/// <summary>
-	/// Local time as affected by time scale.
-	/// </summary>
-	float							localTime;
-	
-	/// <summary>
-	/// Timing offset dependent on scaled time.
-	/// </summary>
-	float							timeOff;
 	bool							logging;
 	
 	//
@@ -297,18 +288,18 @@ public class at_CameraShaker : MonoBehaviour
 	/// Create a random-yet-bounded 3-vector - helper method
 	/// </summary>
 	/// <returns>
-	/// The vect3.
+	/// The vector.
 	/// </returns>
 	Vector3 RandVect3 ()
 	{
-		Vector3 ret3;
+		Vector3 result;
 		
 		// Each component is in [-1, 1].
-		ret3.x = Random.value * 2 - 1;
-		ret3.y = Random.value * 2 - 1;
-		ret3.z = Random.value * 2 - 1;
+		result.x = Random.value * 2 - 1;
+		result.y = Random.value * 2 - 1;
+		result.z = Random.value * 2 - 1;
 			
-		return ret3;
+		return result;
 	}
 	
 	/// <summary>
@@ -335,13 +326,14 @@ public class at_CameraShaker : MonoBehaviour
 		// shakeDuration is reached. A zero shakeDuration never gets here, because the window test
 		// in Update is then never true.
 		float now01  = (now-shakeDelay) / shakeDuration;
-		float alowDT = shakeAttack * 0.5f;
-		float ahiDT  = 0.5f + shakeFalloff * 0.5f;
+		float envelopeStart = shakeAttack * 0.5f;
+		float envelopeEnd = 0.5f + shakeFalloff * 0.5f;
 		
-		// The envelope runs the sine from alowDT to ahiDT times PI and peaks at sin(PI/2). With
-		// shakeAttack 0 and shakeFalloff 1, interp rises from 0 to 1 at the midpoint and back to 0
-		// at the end. With shakeAttack 1 it starts at 1; with shakeFalloff 0 it ends at 1.
-		float interp = Mathf.Sin( (now01 * (ahiDT-alowDT) + alowDT) * Mathf.PI );
+		// The envelope runs the sine from envelopeStart to envelopeEnd times PI and peaks at
+		// sin(PI/2). With shakeAttack 0 and shakeFalloff 1, interp rises from 0 to 1 at the
+		// midpoint and back to 0 at the end. With shakeAttack 1 it starts at 1; with shakeFalloff 0
+		// it ends at 1.
+		float interp = Mathf.Sin( (now01 * (envelopeEnd-envelopeStart) + envelopeStart) * Mathf.PI );
 		
 		// Scaling by twice shakeDuration makes the sine count cycles over the whole shake. With
 		// frequency 1 and duration 1, the sine argument runs 0..2 times PI, which is one full

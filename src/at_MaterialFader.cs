@@ -21,7 +21,7 @@ public class at_MaterialFader : MonoBehaviour
 		public float fadeDuration;
 		[Tooltip("Optional rate of fade over time. If not defined, will interpolate linearly.")]
 		public AnimationCurve fadeInterpolation;
-	};
+	}
 	public enum FadeChannel {All, Alpha, Colors, RedOnly, GreenOnly, BlueOnly}
 
 	[Tooltip("The object whose Mesh Renderer or Skinned Mesh Renderer will fade. If none is specified, this game object will be used as the Fade Object.")]
@@ -41,7 +41,6 @@ public class at_MaterialFader : MonoBehaviour
 	private Material mat;
 	private int currentTarget;
 	private Color oldColor;
-	private Texture oldTexture;
 	private float nextTargetTime;
 	private bool logging;
 
@@ -232,54 +231,54 @@ public class at_MaterialFader : MonoBehaviour
 								// - oldColor.a); the other channels keep the material's current
 								// values.
 								if (oldColor.a < newColor.a)
-									workingColor.a = oldColor.a + (timeScalar / 1f * (newColor.a - oldColor.a));
+									workingColor.a = oldColor.a + (timeScalar * (newColor.a - oldColor.a));
 								else
-									workingColor.a = oldColor.a - (timeScalar / 1f * (oldColor.a - newColor.a));
+									workingColor.a = oldColor.a - (timeScalar * (oldColor.a - newColor.a));
 								break;
 
 							case FadeChannel.Colors:
 								if (oldColor.r < newColor.r)
-									workingColor.r = oldColor.r + (timeScalar / 1f * (newColor.r - oldColor.r));
+									workingColor.r = oldColor.r + (timeScalar * (newColor.r - oldColor.r));
 								else
-									workingColor.r = oldColor.r - (timeScalar / 1f * (oldColor.r - newColor.r));
+									workingColor.r = oldColor.r - (timeScalar * (oldColor.r - newColor.r));
 
 								if (oldColor.g < newColor.g)
-									workingColor.g = oldColor.g + (timeScalar / 1f * (newColor.g - oldColor.g));
+									workingColor.g = oldColor.g + (timeScalar * (newColor.g - oldColor.g));
 								else
-									workingColor.g = oldColor.g - (timeScalar / 1f * (oldColor.g - newColor.g));
+									workingColor.g = oldColor.g - (timeScalar * (oldColor.g - newColor.g));
 
 								if (oldColor.b < newColor.b)
-									workingColor.b = oldColor.b + (timeScalar / 1f * (newColor.b - oldColor.b));
+									workingColor.b = oldColor.b + (timeScalar * (newColor.b - oldColor.b));
 								else
-									workingColor.b = oldColor.b - (timeScalar / 1f * (oldColor.b - newColor.b));
+									workingColor.b = oldColor.b - (timeScalar * (oldColor.b - newColor.b));
 								break;
 
 							case FadeChannel.RedOnly:
 								if (oldColor.r < newColor.r)
-									workingColor.r = oldColor.r + (timeScalar / 1f * (newColor.r - oldColor.r));
+									workingColor.r = oldColor.r + (timeScalar * (newColor.r - oldColor.r));
 								else
-									workingColor.r = oldColor.r - (timeScalar / 1f * (oldColor.r - newColor.r));
+									workingColor.r = oldColor.r - (timeScalar * (oldColor.r - newColor.r));
 								break;
 
 							case FadeChannel.GreenOnly:
 								if (oldColor.g < newColor.g)
-									workingColor.g = oldColor.g + (timeScalar / 1f * (newColor.g - oldColor.g));
+									workingColor.g = oldColor.g + (timeScalar * (newColor.g - oldColor.g));
 								else
-									workingColor.g = oldColor.g - (timeScalar / 1f * (oldColor.g - newColor.g));
+									workingColor.g = oldColor.g - (timeScalar * (oldColor.g - newColor.g));
 								break;
 
 							case FadeChannel.BlueOnly:
 								if (oldColor.b < newColor.b)
-									workingColor.b = oldColor.b + (timeScalar / 1f * (newColor.b - oldColor.b));
+									workingColor.b = oldColor.b + (timeScalar * (newColor.b - oldColor.b));
 								else
-									workingColor.b = oldColor.b - (timeScalar / 1f * (oldColor.b - newColor.b));
+									workingColor.b = oldColor.b - (timeScalar * (oldColor.b - newColor.b));
 								break;
 
 							default:
 								if (oldColor.a < newColor.a)
-									workingColor.a = oldColor.a + (timeScalar / 1f * (newColor.a - oldColor.a));
+									workingColor.a = oldColor.a + (timeScalar * (newColor.a - oldColor.a));
 								else
-									workingColor.a = oldColor.a - (timeScalar / 1f * (oldColor.a - newColor.a));
+									workingColor.a = oldColor.a - (timeScalar * (oldColor.a - newColor.a));
 								break;
 						}
 

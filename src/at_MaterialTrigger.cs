@@ -17,7 +17,7 @@ public class at_MaterialTrigger : MonoBehaviour
 		public Material swapMaterial;
 		[Tooltip("The index to swap within the Materials list found on the renderer of the Swap Object. Like all arrays, the first element has an index of zero.")]
 		public int materialSlot;
-	};
+	}
 
 	[Tooltip("A list of material swaps to perform.")]
 	public MaterialSwap[] materialSwaps;

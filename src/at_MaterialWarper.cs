@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 [AddComponentMenu("Adventure Toolkit/Action/Material Warper")]
@@ -53,8 +52,8 @@ public class at_MaterialWarper : MonoBehaviour
 			{
 				// The random shift is folded into baseOffset, so the animated offset carries it
 				// from then on.
-				baseOffset.x += UnityEngine.Random.Range(0f, 1f);
-				baseOffset.y += UnityEngine.Random.Range(0f, 1f);
+				baseOffset.x += Random.Range(0f, 1f);
+				baseOffset.y += Random.Range(0f, 1f);
 				thisRenderer.material.SetTextureOffset("_MainTex", baseOffset);
 			}
 		}
