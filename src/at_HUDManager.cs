@@ -34,7 +34,6 @@ public class at_HUDManager : MonoBehaviour
 	public Color fadeColor = Color.clear;
 	
 	// Internal properties
-	int requestedHUD;
 	int currentHUD = -1; // Current HUD Texture index, updated via event
 	
 	// Fade state
@@ -146,7 +145,7 @@ public class at_HUDManager : MonoBehaviour
 	}
 
 	// Set fade and index
-	public void RequestHUDFade(int Step, bool reverse)
+	public void RequestHUDFade(int step, bool reverse)
 	{
 		fading = true;
 		// SetFade reads reverseFade before it is updated here, so the starting progress comes from
@@ -154,7 +153,7 @@ public class at_HUDManager : MonoBehaviour
 		SetFade();
 		reverseFade = reverse;
 		ResetFadeTime();
-		RequestHUDStep(Step);
+		RequestHUDStep(step);
 	}
 	
 	Color SetColor()

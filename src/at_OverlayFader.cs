@@ -48,7 +48,7 @@ public class at_OverlayFader : MonoBehaviour
 
 
 	// ------------------------------------------------------------------------
-	// STEP 1 : Awake loop. Define logging.
+	// Awake loop. Define logging.
 	// ------------------------------------------------------------------------
 
 	void Awake ()
@@ -58,7 +58,7 @@ public class at_OverlayFader : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP 2 : OnEnable loop. Reset birth time.
+	// OnEnable loop. Reset birth time.
 	// ------------------------------------------------------------------------
 	
 	void OnEnable ()
@@ -68,7 +68,7 @@ public class at_OverlayFader : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP : Start loop. Check that data is not invalid.
+	// Start loop. Check that data is not invalid.
 	// ------------------------------------------------------------------------
 	
 	void Start ()
@@ -90,7 +90,7 @@ public class at_OverlayFader : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP : ResetBirthTime method.
+	// ResetBirthTime method.
 	// ------------------------------------------------------------------------
 	
 	void ResetBirthTime ()
@@ -100,7 +100,7 @@ public class at_OverlayFader : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP : Now method. Is called anytime the current time is required.
+	// Now method. Is called anytime the current time is required.
 	// ------------------------------------------------------------------------
 	
 	float Now ()
@@ -116,7 +116,7 @@ public class at_OverlayFader : MonoBehaviour
 
 
 	// ------------------------------------------------------------------------
-	// STEP : Update loop. Deactivate any deactivation requests at runtime. Deactivating during OnGUI loop may cause issues.
+	// Update loop. Deactivate any deactivation requests at runtime. Deactivating during OnGUI loop may cause issues.
 	// ------------------------------------------------------------------------
 
 	void Update ()
@@ -132,7 +132,7 @@ public class at_OverlayFader : MonoBehaviour
 	
 	
 	// ------------------------------------------------------------------------
-	// STEP : OnGUI loop. Set GUI depth at start of loop. Fade texture overlay by setting alpha to new value each loop step. Hold the overlay
+	// OnGUI loop. Set GUI depth at start of loop. Fade texture overlay by setting alpha to new value each loop step. Hold the overlay
 	// between fade up and fade down. Deactivate or disable after fade down completes, depending on resetOnComplete.
 	// ------------------------------------------------------------------------
 

@@ -69,11 +69,10 @@ public class at_RenderTrigger : MonoBehaviour {
 		}
 		blendedSkybox.name = "skyboxBlend";
 		Material oldSkybox = RenderSettings.skybox;
-		Material currentSkybox = skyboxMaterial;
 		// The six faces are copied only from materials that have a front texture, which is why
 		// only 6-sided skyboxes blend. Old faces go into the S slots, target faces into the E
 		// slots.
-		if(oldSkybox != null && currentSkybox != null) {
+		if(oldSkybox != null && skyboxMaterial != null) {
 			if(oldSkybox.GetTexture("_FrontTex") != null) {
 				blendedSkybox.SetTexture("_TexSF", oldSkybox.GetTexture ("_FrontTex"));
 				blendedSkybox.SetTexture("_TexSB", oldSkybox.GetTexture ("_BackTex"));
@@ -82,13 +81,13 @@ public class at_RenderTrigger : MonoBehaviour {
 				blendedSkybox.SetTexture("_TexSU", oldSkybox.GetTexture ("_UpTex"));
 				blendedSkybox.SetTexture("_TexSD", oldSkybox.GetTexture ("_DownTex"));
 			}
-			if(currentSkybox.GetTexture("_FrontTex") != null) {
-				blendedSkybox.SetTexture("_TexEF", currentSkybox.GetTexture ("_FrontTex"));
-				blendedSkybox.SetTexture("_TexEB", currentSkybox.GetTexture ("_BackTex"));
-				blendedSkybox.SetTexture("_TexEL", currentSkybox.GetTexture ("_LeftTex"));
-				blendedSkybox.SetTexture("_TexER", currentSkybox.GetTexture ("_RightTex"));
-				blendedSkybox.SetTexture("_TexEU", currentSkybox.GetTexture ("_UpTex"));
-				blendedSkybox.SetTexture("_TexED", currentSkybox.GetTexture ("_DownTex"));
+			if(skyboxMaterial.GetTexture("_FrontTex") != null) {
+				blendedSkybox.SetTexture("_TexEF", skyboxMaterial.GetTexture ("_FrontTex"));
+				blendedSkybox.SetTexture("_TexEB", skyboxMaterial.GetTexture ("_BackTex"));
+				blendedSkybox.SetTexture("_TexEL", skyboxMaterial.GetTexture ("_LeftTex"));
+				blendedSkybox.SetTexture("_TexER", skyboxMaterial.GetTexture ("_RightTex"));
+				blendedSkybox.SetTexture("_TexEU", skyboxMaterial.GetTexture ("_UpTex"));
+				blendedSkybox.SetTexture("_TexED", skyboxMaterial.GetTexture ("_DownTex"));
 			}
 			// Zero shows only the old skybox at the start of the blend.
 			blendedSkybox.SetFloat ("_Blend", 0f);

@@ -47,8 +47,8 @@ public class at_TextureAnimator : MonoBehaviour
 
 		// Other animators sharing this material have their whole game object deactivated, not just
 		// the component; the last one enabled wins.
-		at_TextureAnimator[] thisControllers = FindObjectsOfType(typeof (at_TextureAnimator)) as at_TextureAnimator[];
-		foreach (at_TextureAnimator target in thisControllers) 
+		at_TextureAnimator[] animators = FindObjectsOfType(typeof (at_TextureAnimator)) as at_TextureAnimator[];
+		foreach (at_TextureAnimator target in animators) 
 		{
 			//Skip this active object.
 			if (target != this)
@@ -141,4 +141,4 @@ public class at_TextureAnimator : MonoBehaviour
 				animMaterial.mainTexture = animTextures[animNum];
 		}
 	}
-};
+}
