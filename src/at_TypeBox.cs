@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -99,7 +98,7 @@ public class at_TypeBox : MonoBehaviour
             typeIntervalVariance = 0;
         }
 
-        if (textBox.height == 0 | textBox.width == 0)
+        if (textBox.height == 0 || textBox.width == 0)
         {
             if (logging)
                 Debug.LogError("Type Box [Start] : " +
@@ -139,7 +138,7 @@ public class at_TypeBox : MonoBehaviour
 
         // With no typing interval the text shows in full, so markup is left in place and skip
         // level 2 is forced.
-        if (letterTypeInterval == 0 & typeIntervalVariance == 0)
+        if (letterTypeInterval == 0 && typeIntervalVariance == 0)
         {
             cleanTextToDisplay = textToDisplay;
             skipValue = 2;
@@ -203,26 +202,26 @@ public class at_TypeBox : MonoBehaviour
                 if (htmls != null)
                 {
                     currentHtml = htmls.Length - 1;
-                    for (int i = 0; currentHtml > -1; currentHtml--)
+                    for (int inserted = 0; currentHtml > -1; currentHtml--)
                     {
                         if (currentLetter > htmls[currentHtml].start)
                         {
-                            currentTextDisplay = currentTextDisplay.Insert(htmls[currentHtml].start + 0,
+                            currentTextDisplay = currentTextDisplay.Insert(htmls[currentHtml].start,
                                 htmls[currentHtml].code);
                             string end = htmls[currentHtml].end;
-                            if (currentLetter + i < htmls[currentHtml].start + htmls[currentHtml].length)
+                            if (currentLetter + inserted < htmls[currentHtml].start + htmls[currentHtml].length)
                                 currentTextDisplay = currentTextDisplay.Insert(currentTextDisplay.Length, end);
                             else
                                 currentTextDisplay = currentTextDisplay.Insert(
                                     htmls[currentHtml].start + htmls[currentHtml].code.Length +
                                     htmls[currentHtml].length, end);
-                            i += htmls[currentHtml].code.Length + htmls[currentHtml].end.Length;
+                            inserted += htmls[currentHtml].code.Length + htmls[currentHtml].end.Length;
                         }
                     }
                 }
                 // The sound plays only during normal typing, not for spaces nor on the frame that
                 // finishes the text. currentLetter is at least 1 here, because it was incremented above.
-                if (letterTypeSFX != null & skipValue == 0 & !done)
+                if (letterTypeSFX != null && skipValue == 0 && !done)
                     if (cleanTextToDisplay.Substring(currentLetter - 1, 1) != " ")
                         audioSource.Play();
                 ResetLetterTimer();
@@ -234,7 +233,7 @@ public class at_TypeBox : MonoBehaviour
     {
         // The variance is centred on the interval: with 0.1 and 0.075 the delay falls between
         // 0.0625 and 0.1375 seconds.
-        letterTimer = letterTypeInterval + (UnityEngine.Random.Range(0, typeIntervalVariance) - typeIntervalVariance/2);
+        letterTimer = letterTypeInterval + (Random.Range(0, typeIntervalVariance) - typeIntervalVariance/2);
         if (skipValue > 0)
         {
             letterTimer = 0;
@@ -255,81 +254,81 @@ public class at_TypeBox : MonoBehaviour
     {
         string result = text;
 
-        int i = 0;
-        int a = 0;
-        while (a < result.Length)
+        int htmlIndex = 0;
+        int position = 0;
+        while (position < result.Length)
         {
-            if (result.Substring(a, 1) == "<" & a < result.Length - 1)
-                if (result.Substring(a + 1, 1) != "/")
+            if (result.Substring(position, 1) == "<" && position < result.Length - 1)
+                if (result.Substring(position + 1, 1) != "/")
                 {
                     if (htmls != null)
                     {
-                        Html[] h = htmls;
+                        Html[] previous = htmls;
                         htmls = new Html[htmls.Length + 1];
-                        for (int k = 0; k < h.Length; k++)
-                            htmls[k] = h[k];
-                        i = i + 1;
+                        for (int k = 0; k < previous.Length; k++)
+                            htmls[k] = previous[k];
+                        htmlIndex = htmlIndex + 1;
                     }
                     else
                         htmls = new Html[1];
-                    htmls[i].start = a;
-                    while (a < result.Length && result.Substring(a, 1) != ">")
+                    htmls[htmlIndex].start = position;
+                    while (position < result.Length && result.Substring(position, 1) != ">")
                     {
-                        a++;
-                        if (a < result.Length)
-                            htmls[i].code = result.Substring(htmls[i].start, a - (htmls[i].start - 1));
+                        position++;
+                        if (position < result.Length)
+                            htmls[htmlIndex].code = result.Substring(htmls[htmlIndex].start, position - (htmls[htmlIndex].start - 1));
                     }
-                    if (a < result.Length)
+                    if (position < result.Length)
                     {
-                        htmls[i].valid = true;
+                        htmls[htmlIndex].valid = true;
                         // The end tag is built from the opening tag: "<color=red>" gives
                         // "</color>" by inserting a slash and cutting from '=' up to '>'.
-                        string htmlEnd = htmls[i].code.Insert(1, "/");
+                        string htmlEnd = htmls[htmlIndex].code.Insert(1, "/");
                         if (htmlEnd.Contains("="))
                             htmlEnd = htmlEnd.Remove(htmlEnd.IndexOf("="), (htmlEnd.Length - htmlEnd.IndexOf("=") - 1));
-                        htmls[i].length = result.IndexOf(htmlEnd, a) - a - 1;
-                        string htmlCheck = htmls[i].code;
-                        if (htmls[i].code.Contains("="))
-                            htmlCheck = htmls[i].code.Remove((htmls[i].code.IndexOf("=") + 1),
-                                (htmls[i].code.Length - htmls[i].code.IndexOf("=") - 1));
-                        string htmlTest = htmls[i].length < 0 ? "" : result.Substring(htmls[i].start + htmls[i].code.Length, htmls[i].length);
-                        int e = 0;
-                        int r = 0;
+                        htmls[htmlIndex].length = result.IndexOf(htmlEnd, position) - position - 1;
+                        string htmlCheck = htmls[htmlIndex].code;
+                        if (htmls[htmlIndex].code.Contains("="))
+                            htmlCheck = htmls[htmlIndex].code.Remove((htmls[htmlIndex].code.IndexOf("=") + 1),
+                                (htmls[htmlIndex].code.Length - htmls[htmlIndex].code.IndexOf("=") - 1));
+                        string htmlTest = htmls[htmlIndex].length < 0 ? "" : result.Substring(htmls[htmlIndex].start + htmls[htmlIndex].code.Length, htmls[htmlIndex].length);
+                        int passes = 0;
+                        int extension = 0;
                         // When the same tag appears nested inside, this moves on to later end tags
                         // until the enclosed span no longer contains the opening tag. It is capped
                         // at 99 passes.
-                        while (e < 99 && htmlTest.Contains(htmlCheck))
+                        while (passes < 99 && htmlTest.Contains(htmlCheck))
                         {
-                            int n =
+                            int nextEnd =
                                 result.IndexOf(htmlEnd,
-                                    htmls[i].start + htmls[i].code.Length + htmls[i].length + r + 1);
-                            if (n == -1)
+                                    htmls[htmlIndex].start + htmls[htmlIndex].code.Length + htmls[htmlIndex].length + extension + 1);
+                            if (nextEnd == -1)
                             {
-                                r = htmls[i].length - 1;
+                                extension = htmls[htmlIndex].length - 1;
                                 break;
                             }
                             htmlTest =
                                 result.Substring(
-                                    htmls[i].start + htmls[i].code.Length + htmls[i].length + r + 1,
-                                    n - (htmls[i].start + htmls[i].code.Length + htmls[i].length + r + 1));
-                            r = n - (htmls[i].start + htmls[i].code.Length + htmls[i].length);
-                            e++;
+                                    htmls[htmlIndex].start + htmls[htmlIndex].code.Length + htmls[htmlIndex].length + extension + 1,
+                                    nextEnd - (htmls[htmlIndex].start + htmls[htmlIndex].code.Length + htmls[htmlIndex].length + extension + 1));
+                            extension = nextEnd - (htmls[htmlIndex].start + htmls[htmlIndex].code.Length + htmls[htmlIndex].length);
+                            passes++;
                         }
-                        htmls[i].length += r;
-                        if (htmls[i].start + htmls[i].length > result.Length)
-                            htmls[i].valid = false;
-                        if (htmls[i].length < 0)
+                        htmls[htmlIndex].length += extension;
+                        if (htmls[htmlIndex].start + htmls[htmlIndex].length > result.Length)
+                            htmls[htmlIndex].valid = false;
+                        if (htmls[htmlIndex].length < 0)
                         {
                             Debug.LogWarning("TypeBox [InitializeTextToDisplay] : Matching html end code for '" +
-                                             htmls[i].code +
+                                             htmls[htmlIndex].code +
                                              "' not found. Will ignore html code strip.");
-                            htmls[i].valid = false;
+                            htmls[htmlIndex].valid = false;
                         }
                         else
-                            htmls[i].end = htmlEnd;
+                            htmls[htmlIndex].end = htmlEnd;
                     }
                 }
-            a++;
+            position++;
         }
         if (htmls == null)
             return textToDisplay;
@@ -371,28 +370,28 @@ public class at_TypeBox : MonoBehaviour
                 result = result.Remove(h.start, h.code.Length);
             }
         }
-        Html[] valHtmls = new Html[htmls.Length];
-        int m = 0;
+        Html[] validHtmls = new Html[htmls.Length];
+        int validCount = 0;
         foreach (Html h in htmls)
         {
             if (h.valid)
             {
-                valHtmls[m] = h;
-                m++;
+                validHtmls[validCount] = h;
+                validCount++;
             }
         }
-        htmls = new Html[m];
-        for (int n = 0; n < m; n++)
-            htmls[n] = valHtmls[n];
+        htmls = new Html[validCount];
+        for (int n = 0; n < validCount; n++)
+            htmls[n] = validHtmls[n];
         // Pairs that partly overlap cannot be rebuilt in order, so all markup is dropped while the
         // text stays stripped.
         for (int g = 0; g < htmls.Length - 1; g++)
         {
-            int o = htmls[g].start + htmlAdjust[g] + htmls[g].code.Length + htmls[g].length;
+            int tagEnd = htmls[g].start + htmlAdjust[g] + htmls[g].code.Length + htmls[g].length;
             for (int h = g + 1; h < htmls.Length; h++)
             {
-                if (o >= (htmls[h].start + htmlAdjust[h]) &
-                    o < (htmls[h].start + htmlAdjust[h] + htmls[h].length))
+                if (tagEnd >= (htmls[h].start + htmlAdjust[h]) &&
+                    tagEnd < (htmls[h].start + htmlAdjust[h] + htmls[h].length))
                 {
                     Debug.LogWarning(
                         "TypeBox [InitializeTextToDisplay] : Invalid Rich Text markup detected at Rich Text code #" +
@@ -421,29 +420,29 @@ public class at_TypeBox : MonoBehaviour
         // pixels.
         float width = Screen.width;
         float height = Screen.height;
-        Rect r = textBox;
+        Rect box = textBox;
         if (inheritTransforms)
         {
-            r.x += gameObject.transform.position.x;
-            r.y += gameObject.transform.position.y;
+            box.x += gameObject.transform.position.x;
+            box.y += gameObject.transform.position.y;
             GUI.depth = Mathf.RoundToInt(gameObject.transform.position.z);
-            r.width *= gameObject.transform.localScale.x;
-            r.height *= gameObject.transform.localScale.y;
+            box.width *= gameObject.transform.localScale.x;
+            box.height *= gameObject.transform.localScale.y;
         }
-        r.x *= width;
-        r.y *= height;
-        r.width *= width;
-        r.height *= height;
+        box.x *= width;
+        box.y *= height;
+        box.width *= width;
+        box.height *= height;
 
         if (textPadding < 0)
-            textPadding = Mathf.Clamp(textPadding, 0, r.width / 2);
+            textPadding = Mathf.Clamp(textPadding, 0, box.width / 2);
 
-        RectOffset p = new RectOffset();
-        p.top = Mathf.RoundToInt(textPadding * height);
-        p.left = Mathf.RoundToInt(textPadding * width);
-        p.right = p.left;
-        p.bottom = p.top;
-        style.padding = p;
+        RectOffset padding = new RectOffset();
+        padding.top = Mathf.RoundToInt(textPadding * height);
+        padding.left = Mathf.RoundToInt(textPadding * width);
+        padding.right = padding.left;
+        padding.bottom = padding.top;
+        style.padding = padding;
 
         // The font scales with screen width: a fontSize of 20 at a width of 2048 becomes 40.
         style.fontSize = Mathf.RoundToInt(width / 1024 * fontSize);
@@ -451,7 +450,7 @@ public class at_TypeBox : MonoBehaviour
         // The box appears once the remaining delay drops to one letter interval or less.
         if (delayTimer <= letterTypeInterval)
         {
-            GUI.Box(r, currentTextDisplay, style);
+            GUI.Box(box, currentTextDisplay, style);
         }
     }
 }
