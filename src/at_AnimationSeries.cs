@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 
 /// <summary>
 /// Plays the steps of animSeries in order on targetGO's Animation component. Each step's clip
@@ -71,7 +70,7 @@ public class at_AnimationSeries : MonoBehaviour {
 	private bool logging;
 
 	// Serializable classes seem to require inheriting from Object in order to prevent [Script] Instance wizard from appearing in inspector view. So, don't inherit from MonoBehavior!
-	[Serializable]
+	[System.Serializable]
 	public class AnimStep {
 		
 		/// <summary>
@@ -119,7 +118,7 @@ public class at_AnimationSeries : MonoBehaviour {
 			// then startDelay plus a random share of the range up to maxStartDelay; for example, 1
 			// and 3 give a value between 1 and 3.
 			if (maxStartDelay <= startDelay) nextAnimTime = startDelay;
-			else nextAnimTime = startDelay + UnityEngine.Random.value * (Mathf.Clamp(maxStartDelay,startDelay,maxStartDelay) - startDelay);
+			else nextAnimTime = startDelay + Random.value * (Mathf.Clamp(maxStartDelay,startDelay,maxStartDelay) - startDelay);
 			if (targetGO != null) targetAnimationComponent = targetGO.GetComponent<Animation>();
 			if (defaultIdle != null && targetGO != null && targetAnimationComponent != null) targetAnimationComponent.CrossFade(defaultIdle.name);
 		}
@@ -261,7 +260,7 @@ public class at_AnimationSeries : MonoBehaviour {
 		// starts immediately.
 		if (startDelay > 0f) {
 			if (maxStartDelay <= startDelay) nextAnimTime = dt + startDelay;
-			else nextAnimTime = dt + startDelay + UnityEngine.Random.value * (Mathf.Clamp(maxStartDelay,startDelay,maxStartDelay) - startDelay);
+			else nextAnimTime = dt + startDelay + Random.value * (Mathf.Clamp(maxStartDelay,startDelay,maxStartDelay) - startDelay);
 			if (defaultIdle != null) targetAnimationComponent.CrossFade(defaultIdle.name);
 
 		}else{//backwards-compatibility no start delay defined

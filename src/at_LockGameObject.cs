@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -9,18 +8,18 @@ using UnityEngine;
 public class at_LockGameObject : MonoBehaviour
 {
     /// <summary>
-    /// The values are captured from the object when the lock starts. Despite the names, position and
-    /// rotation are set in world space.
+    /// The values are captured from the object when the lock starts. Position and rotation are set
+    /// in world space, scale in local space.
     /// </summary>
-    Vector3 savedLocalPostion = Vector3.zero;
-    Quaternion savedLocalRotation = Quaternion.identity;
+    Vector3 savedPosition = Vector3.zero;
+    Quaternion savedRotation = Quaternion.identity;
     Vector3 savedLocalScale = Vector3.one;
 
     // The lock starts: save the pose to hold
     void OnEnable()
     {
-        savedLocalPostion = gameObject.transform.position;
-        savedLocalRotation = gameObject.transform.rotation;
+        savedPosition = gameObject.transform.position;
+        savedRotation = gameObject.transform.rotation;
         savedLocalScale = gameObject.transform.localScale;
     }
 
@@ -29,24 +28,24 @@ public class at_LockGameObject : MonoBehaviour
     {
         // The values are reapplied in Update, FixedUpdate and LateUpdate so that changes made by
         // other scripts or physics in any of these phases are overwritten.
-        gameObject.transform.position = savedLocalPostion;
-        gameObject.transform.rotation = savedLocalRotation;
+        gameObject.transform.position = savedPosition;
+        gameObject.transform.rotation = savedRotation;
         gameObject.transform.localScale = savedLocalScale;
     }
 
     // FixedUpdate is called once per physics frame
     void FixedUpdate()
     {
-        gameObject.transform.position = savedLocalPostion;
-        gameObject.transform.rotation = savedLocalRotation;
+        gameObject.transform.position = savedPosition;
+        gameObject.transform.rotation = savedRotation;
         gameObject.transform.localScale = savedLocalScale;
     }
 
     // LateUpdate is called once per frame after and after objects in the scene have had all other update calls
     void LateUpdate()
     {
-        gameObject.transform.position = savedLocalPostion;
-        gameObject.transform.rotation = savedLocalRotation;
+        gameObject.transform.position = savedPosition;
+        gameObject.transform.rotation = savedRotation;
         gameObject.transform.localScale = savedLocalScale;
     }
 }

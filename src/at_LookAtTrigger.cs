@@ -164,7 +164,7 @@ public class at_LookAtTrigger : MonoBehaviour
 							Vector3 screenPos = lookerCamera.WorldToViewportPoint (gameObject.transform.position);
 
 							// if the screen position has valid coordinates in front of the camera
-							if (Mathf.Min (screenPos.x, 0f) >= 0 && Mathf.Max (screenPos.x, 1f) <= 1 && Mathf.Min (screenPos.y, 0f) >= 0 && Mathf.Max (screenPos.y, 1f) <= 1 && screenPos.z > 0)
+							if (screenPos.x >= 0 && screenPos.x <= 1 && screenPos.y >= 0 && screenPos.y <= 1 && screenPos.z > 0)
 									{
 									// this tool is in bounds
 									bounds = true;

@@ -207,10 +207,7 @@ public class at_MoverSeries : MonoBehaviour
 			if (smoothPath && currentStep < sequence.Length - 1 && sequence[currentStep].moveTarget != null && sequence[currentStep + 1].moveTarget != null)
 			{
 				GameObject tempTarget = new GameObject() ;
-				Vector3 pos = Vector3.zero ;
-				float lerpFactor = 0f ;
-				lerpFactor = currentProgress ;
-				pos = Vector3.Lerp(sequence[currentStep].moveTarget.transform.position, sequence[currentStep + 1].moveTarget.transform.position, lerpFactor) ;
+				Vector3 pos = Vector3.Lerp(sequence[currentStep].moveTarget.transform.position, sequence[currentStep + 1].moveTarget.transform.position, currentProgress) ;
 				tempTarget.transform.Translate(pos) ;
 				tempTarget.transform.Rotate(sequence[currentStep].moveTarget.transform.localEulerAngles) ;
 				tempTarget.transform.localScale = sequence[currentStep].moveTarget.transform.localScale ;
