@@ -21,7 +21,7 @@ public class at_ObjectTether : MonoBehaviour
 	/// <summary>
 	/// Whether the distance exceeded tetherLength at the last check.
 	/// </summary>
-	private bool tetherTaught = false ;
+	private bool tetherTaut = false ;
 	private bool tetherChange = false ;
 	
 	private bool logging = false ;
@@ -81,7 +81,7 @@ public class at_ObjectTether : MonoBehaviour
 		float tetherDistance = Vector3.Distance(tetheredObject.transform.position, tetherHitch.transform.position) ;
 		// Nothing is pulled until the taut state first differs from its recorded value. In the
 		// shown code tetherChange is never cleared afterwards.
-		if (tetherTaught != tetherDistance > tetherLength)
+		if (tetherTaut != tetherDistance > tetherLength)
 			tetherChange = true ;
 		if (!tetherChange)
 			return ;
@@ -89,7 +89,7 @@ public class at_ObjectTether : MonoBehaviour
 		if (tetherDistance > tetherLength)
 		{
 			//Emulates a rubber tether that pulls on the Tethered Object in the direction of the Hitch.
-			tetherTaught = true ;
+			tetherTaut = true ;
 			Vector3 tetherPull = tetherHitch.transform.position - tetheredObject.transform.position ;
 			tetherPull.Normalize() ;
 			// The pull is the excess distance times the tension, applied per update. Example:
@@ -107,7 +107,7 @@ public class at_ObjectTether : MonoBehaviour
 				tetheredObject.transform.Translate(tetherPull, Space.World) ;
 		}
 		else
-			tetherTaught = false ;
+			tetherTaut = false ;
 	}
 
 	//Displays transition vectors in editor only.

@@ -21,7 +21,7 @@ public class at_SceneAttraction : MonoBehaviour {
 	private bool logging;										// Logging flag, true in debug builds
 	private float birthTime;									// Time when this tool was activated
 
-	private at_MenuManager mm;									// A link to the Menu Manager in this scene
+	private at_MenuManager menuManager;							// A link to the Menu Manager in this scene
 
 	// ---------- Monobehaviour Functions -------------------
 	
@@ -31,7 +31,7 @@ public class at_SceneAttraction : MonoBehaviour {
 
 	void Start () {
 		// A missing menu is allowed; it is only used to disable the menu before loading.
-		mm = FindObjectOfType<at_MenuManager>();
+		menuManager = FindObjectOfType<at_MenuManager>();
 
 		// Check some things before continuing
 		if (attractScene == ""){
@@ -70,7 +70,7 @@ public class at_SceneAttraction : MonoBehaviour {
 		// Fires every frame once the delay passes until the new scene replaces this one.
 		if (Now() >= attractDelay) {
 			// Time to load the attract
-			if(mm != null) mm.enabled = false;
+			if(menuManager != null) menuManager.enabled = false;
 			SceneManager.LoadScene (attractScene);
 		}
 	}

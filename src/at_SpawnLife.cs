@@ -43,10 +43,10 @@ public class at_SpawnLife : MonoBehaviour {
 		// Unregister; without one, the object destroys itself when deactivated.
 		if(spawnTrigger != null)
 		{
-			at_SpawnTrigger sptr = spawnTrigger.GetComponent<at_SpawnTrigger>();
-			if(sptr != null && gameObject != null)
+			at_SpawnTrigger spawner = spawnTrigger.GetComponent<at_SpawnTrigger>();
+			if(spawner != null && gameObject != null)
 			{
-				sptr.Unregister (gameObject);
+				spawner.Unregister (gameObject);
 			}
 		}
 		else Object.Destroy (gameObject);
@@ -62,10 +62,10 @@ public class at_SpawnLife : MonoBehaviour {
 		{
 			if(spawnTrigger != null)
 			{
-				at_SpawnTrigger sptr = spawnTrigger.GetComponent<at_SpawnTrigger>();
+				at_SpawnTrigger spawner = spawnTrigger.GetComponent<at_SpawnTrigger>();
 				// Unregister is called every frame once the lifespan is reached, until the object
 				// is removed or disabled.
-				sptr.Unregister (gameObject);
+				spawner.Unregister (gameObject);
 			}
 			else 
 			{

@@ -113,16 +113,16 @@ public class at_SpawnTrigger : MonoBehaviour {
 		}
 	}
 	
-	public void Register(GameObject g) {
-		at_SpawnLife sp = g.AddComponent<at_SpawnLife>();
-		sp.lifespan = lifespan;
-		sp.spawnTrigger = gameObject;
+	public void Register(GameObject spawn) {
+		at_SpawnLife spawnLife = spawn.AddComponent<at_SpawnLife>();
+		spawnLife.lifespan = lifespan;
+		spawnLife.spawnTrigger = gameObject;
 	}
 	
-	public void Unregister(GameObject g) {
-		at_SpawnLife sp = g.GetComponent<at_SpawnLife>();
+	public void Unregister(GameObject spawn) {
+		at_SpawnLife spawnLife = spawn.GetComponent<at_SpawnLife>();
 		// Lifespan is zeroed before destroying.
-		sp.lifespan = 0;
-		Destroy(g);
+		spawnLife.lifespan = 0;
+		Destroy(spawn);
 	}
 }

@@ -129,4 +129,4 @@ public class at_TimeDilator : MonoBehaviour
 				enabled = false;
 		}
 	}
-};
+}

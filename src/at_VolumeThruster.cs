@@ -171,4 +171,4 @@ public class at_VolumeThruster : MonoBehaviour
 			Gizmos.DrawWireCube(gameObject.transform.position, Vector3.one * 0.33f);
 		}
 	}
-};
+}
